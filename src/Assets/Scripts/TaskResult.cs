@@ -1,0 +1,78 @@
+using UnityEngine;
+using System.Collections;
+
+public class TaskResult : MonoBehaviour {
+
+	public UISprite succesSign;
+	public UISprite failSign;
+	public UILabel description;
+	public UISprite icon;
+
+	void Start () {
+		succesSign.enabled = false;
+		failSign.enabled = false;
+    
+	}
+
+	IEnumerator ReinitTextSize() {
+		yield return new WaitForEndOfFrame();
+		description.text += " ";
+		description.MakePixelPerfect();
+		Vector3 sss = description.transform.localScale;
+	}
+
+	public void Succes(string label) {
+		description.text = label;
+		
+		description.MakePixelPerfect();
+		
+		StartCoroutine(ShowSign(succesSign));
+		StartCoroutine(ReinitTextSize());
+	}
+
+	public void Fail(string label) {
+		description.text = label;
+		
+		description.MakePixelPerfect();
+
+		StartCoroutine(ShowSign(failSign));
+		StartCoroutine(ReinitTextSize());
+	}
+
+	public void TaskIcon(string iconName) {
+		if (icon != null) {
+			icon.spriteName = iconName;
+			if (iconName == "streak_icon") {
+				Vector3 position = icon.transform.localPosition;
+				position.y = 15 * AppConfig.Instance.dialogsMulty;
+				icon.transform.localPosition = position;
+			}
+			icon.MakePixelPerfect();
+		}
+	}
+
+	private IEnumerator ShowSign(UISprite sprite) {
+		sprite.enabled = false;
+		yield return new WaitForSeconds(0.3f);
+		sprite.transform.localScale = new Vector3(0.1f, 0.1f, 0.1f);
+		sprite.enabled = true;
+
+		Hashtable settings = new Hashtable();
+		settings.Add("scale", new Vector3(30, 30, 0) * AppConfig.Instance.dialogsMulty);
+		settings.Add("time", 0.5f);
+		settings.Add("easetype", iTween.EaseType.easeInOutElastic);
+		settings.Add("oncomplete", "ResetSign");
+		settings.Add("oncompletetarget", gameObject);
+
+		iTween.ScaleTo(sprite.gameObject, settings);
+
+		yield return new WaitForSeconds(0.6f);
+		sprite.MakePixelPerfect();
+	}
+
+	private void ResetSign() {
+		if (succesSign.enabled) { succesSign.MakePixelPerfect(); }
+		if (failSign.enabled) { failSign.MakePixelPerfect(); }
+	}
+
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+
+public class TweenContainer: MonoBehaviour
+{
+	 public GameObject needed_go;
+	 public Card needed_card;
+	
+	 public Vector3 needed_position;
+	 public bool needed_bool;
+	 public string booster_name;
+
+	 void Start()
+	 {
+	 }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+
+using GAF;
+
+
+public class PlaceholdersPackManager : MonoBehaviour
+{
+	public LevelPlaceholder[] levels;
+	
+}

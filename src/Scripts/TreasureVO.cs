@@ -1,0 +1,13 @@
+using Amf;
+
+public class TreasureVO
+{
+	public int id;
+	public int stars;
+	public int coins;
+	public int cash;
+	
+	public TreasureVO()
+	{
+	}
+}
