@@ -1,0 +1,12 @@
+// Stand-in for UnityEngine.Time (Unity engine): game time, advanced only by the engine's frame loop.
+namespace UnityEngine
+{
+	public static class Time
+	{
+		public static float time { get; internal set; }
+		public static float deltaTime { get; internal set; }
+		public static int frameCount { get; internal set; }
+		public static float realtimeSinceStartup { get { return time; } }
+		public static float timeSinceLevelLoad { get { return (float)(Engine.now - Engine.loadTime); } }
+	}
+}
