@@ -88,7 +88,7 @@ public class FacebookLoginPanel : MonoBehaviour
 		FacebookController.Instance.onUserAuthenticated -= OnFacebookUserAuthenticated;
 		FacebookController.Instance.onLoginFailed -= OnLoginFailed;
 		
-		_pop_ups_controller.waiting.FadeOut(transition_time: 0.04f, delay: 0.0f);
+		_pop_ups_controller.waiting.FadeOut(speed: 0.04f, delay: 0.0f);
 	}
 	
 	void OnFacebookUserAuthenticated(bool hideLoader = true)

@@ -1,5 +1,5 @@
 // Stand-in for the studio's cross-promotion module: the list of promoted games comes from the game server stand-in
-// (GET <GAME_SERVER_URL>/crosspromo/games -> {"games":[{"id","name","icon","url"}]}).
+// (GET <GAME_SERVER_URL>/xpromo/games -> [{"game_id","name","image","url"}]).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -56,7 +56,7 @@ public class PromotionController : MonoBehaviour
 
 	private IEnumerator LoadGamesList()
 	{
-		WWW www = new WWW(ServerUrl + "/crosspromo/games");
+		WWW www = new WWW(ServerUrl + "/xpromo/games");
 		yield return www;
 		if (www.error != null) {
 			Debug.LogWarning("[PromotionController] games list: " + www.error);
@@ -68,9 +68,9 @@ public class PromotionController : MonoBehaviour
 		_games.Clear();
 		foreach (JSONObject g in games.list) {
 			GamePromotionData data = new GamePromotionData();
-			data.Id = Text(g, "id");
+			data.Id = Text(g, "game_id");
 			data.Name = Text(g, "name");
-			data.IconUrl = Text(g, "icon");
+			data.IconUrl = Text(g, "image");
 			if (data.IconUrl != null && data.IconUrl.StartsWith("/")) data.IconUrl = ServerUrl + data.IconUrl;
 			data.Url = Text(g, "url");
 			_games.Add(data);

@@ -368,7 +368,9 @@ namespace UnityEngine
 			return g;
 		}
 
-		// Re-points references into the copied hierarchy; arrays and collections get their own copies.
+		static readonly MethodInfo Shallow = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
+
+		// Re-points references into the copied hierarchy; arrays, collections and serializable classes get their own copies, delegates are not copied.
 		static void Remap(Component c, Dictionary<object, object> map)
 		{
 			for (Type t = c.GetType(); !Base(t); t = t.BaseType)
@@ -377,6 +379,8 @@ namespace UnityEngine
 					object v = f.GetValue(c), n;
 					if (v == null || f.FieldType.IsValueType) continue;
 					if (map.TryGetValue(v, out n)) { f.SetValue(c, n); continue; }
+					if (v is Delegate) { f.SetValue(c, null); continue; }
+					if (!(v is Object || v is string || v is IList || v is IDictionary) && v.GetType().IsSerializable) { f.SetValue(c, Shallow.Invoke(v, null)); continue; }
 					if (!(v is IList || v is IDictionary)) continue;
 					try { n = v is Array a ? a.Clone() : Activator.CreateInstance(v.GetType(), v); }
 					catch { continue; }

@@ -365,7 +365,7 @@ public class Intro : MonoBehaviour {
 				area++;
 			}
 			
-			if(num == (PlayerModel.Instance.player.max_level - 1)) {
+			if(num == (PlayerModel.Instance.player.max_level - 1) && _levels.ContainsKey(num)) {
 				_levels [num].LookNormal ();
 			
 			} else if (num == PlayerModel.Instance.player.max_level) {

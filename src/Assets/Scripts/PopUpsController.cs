@@ -215,6 +215,13 @@ public class PopUpsController : PopUpsControllerBase
 
             createdDialogs[panel_id].SendMessage("Show");   
         }
+        else if (panel_id == "language")
+        {
+            if (!createdDialogs.ContainsKey(panel_id))
+                createdDialogs.Add(panel_id, NGUITools.AddChild(gameObject, language_go));
+            else
+                NGUITools.SetActive(createdDialogs[panel_id], true);
+        }
         if (Audio_Source)
         {
             Audio_Source.PlayOneShot(AppConfig.Instance.GetClipByName("panel-open"));

@@ -87,7 +87,7 @@ public class BuyLife : MonoBehaviour {
             string sku       = AppConfig.Instance.PRODUCT_ID + product_id;
             
 			for (int j = 0; j < AppModel.Instance.google_sku_info.Count; j++) {
-				GooglePurchase product = AppModel.Instance.google_sku_info[j];
+				GoogleSkuInfo product = AppModel.Instance.google_sku_info[j];
 				if (product.productId == sku) {
 					price = product.price;
 				}

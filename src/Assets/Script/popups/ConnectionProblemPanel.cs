@@ -27,6 +27,7 @@ public class ConnectionProblemPanel : MonoBehaviour {
 			cs_close.SetLabel("Reload", string.Empty);
 			cs_close.MouseClick   += Reload;
 		}
+		close_btn.GetComponent<ClickSender>().MouseClick += CloseMe;
 	}
 	
 	private void Show() {
@@ -55,11 +56,6 @@ public class ConnectionProblemPanel : MonoBehaviour {
 			_pop_ups_controller.Audio_Source.PlayOneShot(AppConfig.Instance.GetClipByName("button-click"));
 		
 		NGUITools.SetActive(gameObject, false);
-		
-		ClickSender cs_close   = close_btn.GetComponent<ClickSender>();
-		cs_close.MouseClick   -= CloseMe;
-		ClickSender cs_buy   = reload_btn.GetComponent<ClickSender>();
-		cs_buy.MouseClick   -= Reload;
 	}
 	
 	private void Reload(ClickSenderEvent cse) {

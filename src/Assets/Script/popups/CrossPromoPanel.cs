@@ -1,3 +1,4 @@
+#define UNITY_ANDROID
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;

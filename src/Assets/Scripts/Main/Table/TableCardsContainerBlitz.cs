@@ -4,7 +4,7 @@ using System.Linq;
 
 using UnityEngine;
 
-public class TableCardsContainerBlitz : MonoBehaviour {
+public partial class TableCardsContainer : MonoBehaviour {
 
 	public GameObject time_line_go;
 	public Card activated_card;
@@ -18,7 +18,7 @@ public class TableCardsContainerBlitz : MonoBehaviour {
 	private int _cards_quantity;
 	private float _card_x_shift = 90f;
 	private float _left_margin = 15f;
-	private Card[] _cards;
+	public Card[] _cards;
 	private List<int> _vertival_explsives_lines;
 	private List<int> _cards_in_line;
 	private float _top_y_card;

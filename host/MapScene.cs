@@ -1,0 +1,138 @@
+// Scene "MapScene": the map with its level placeholders, the HUD, the pop-ups controller and the panels the map opens.
+using UnityEngine;
+
+public static partial class Scenes
+{
+	// The renderer's part of a level placeholder: named after its level (so the player can click "Level 7"), its stars and
+	// current-level look as a text.
+	class LevelLook : MonoBehaviour
+	{
+		public UILabel look;
+
+		void Update()
+		{
+			LevelPlaceholder lp = GetComponent<LevelPlaceholder>();
+			if (lp.level_id > 0)
+				name = "Level " + lp.level_id;
+			string star = lp.starSprite.gameObject.activeSelf ? lp.starSprite.spriteName ?? "" : "";
+			look.text = (star.StartsWith("level_placeholder_star_") ? new string('*', star[star.Length - 1] - '0') : "")
+				+ (lp.background.spriteName == "level_placeholder_back_current" ? "current" : "");
+		}
+	}
+
+	// A level placeholder (a prefab when parent is null, else an inactive slot of a placeholders pack).
+	static LevelPlaceholder MapLevel(GameObject parent, GameObject avatar)
+	{
+		GameObject go = parent == null ? Engine.Prefab("Level") : Obj("Level", parent, false);
+		go.AddComponent<BoxCollider>();
+		go.AddComponent<UIDragObjectNoLate>();
+		go.AddComponent<LevelLook>().look = Add<UILabel>("look", go);
+		LevelPlaceholder lp = go.AddComponent<LevelPlaceholder>();
+		lp.ui_label = Add<UILabel>("number", go);
+		lp.avatarPlaceholder = avatar;
+		return lp;
+	}
+
+	static BoosterSelector PreLevelBooster(string name, GameObject parent)
+	{
+		GameObject go = Button(name, parent);
+		BoosterSelector b = go.AddComponent<BoosterSelector>();
+		b.label = go.GetComponent<ClickSender>().label_go;
+		b.qty_go = Obj("quantity", go, false);
+		b.qty_txt = Add<UILabel>("count", b.qty_go);
+		b.check_go = Obj("selected", go, false);
+		b.check_go.AddComponent<UILabel>().text = "selected";
+		return b;
+	}
+
+	static GameObject PreLevelPrefab(string name, bool tablet)
+	{
+		GameObject go = Panel<PreLevelPuzzle>(name);
+		PreLevelPuzzle p = go.GetComponent<PreLevelPuzzle>();
+		p.tablet_mode = tablet;
+		p.label_txt = Add<UILabel>("title", go).gameObject;
+		p.description_txt = Add<UILabel>("tip", go);
+		p.close_btn = Button("Close", go);
+		p.play_btn = Button("Play", go);
+		p.invite_all_btn = Button("Invite", go);
+		p.booster_1 = PreLevelBooster("booster_1", go);
+		p.booster_2 = PreLevelBooster("booster_2", go);
+		p.booster_3 = PreLevelBooster("booster_3", go);
+		p.booster_4 = PreLevelBooster("booster_4", go);
+		p.booster_5 = PreLevelBooster("booster_5", go);
+		p.booster_6 = PreLevelBooster("booster_6", go);
+		p.friends_list_go = Obj("friends", go);
+		p.friends_list_go.AddComponent<UIPanel>();
+		p.friends_list_go.AddComponent<FriendsList>();
+		return go;
+	}
+
+	static void BuildMap()
+	{
+		GameObject popups = Obj("Pop ups panel");
+		popups.AddComponent<AudioSource>();
+		PopUpsController pc = popups.AddComponent<PopUpsController>();
+		pc.waiting = ((PopUpsControllerBase)pc).waiting = Waiting(popups);
+		pc.tutorialPanel = Add<PreLevelTutorialPanelManager>("tutorialPanel", popups, false);
+		pc.pre_level_puzzle = PreLevelPrefab("pre-level", false);
+		pc.pre_level_puzzle_tablet = PreLevelPrefab("pre-level tablet", true);
+		pc.connectionProblemPanel = ConnectionProblemPrefab();
+		pc.buy_life = Panel<BuyLife>("buy lives");
+		pc.buy_coins = Panel<BuyCoins>("buy coins");
+		pc.buy_cash = Panel<BuyCash>("buy cash");
+		pc.permanent_booster_panel = Panel<PermanentBoosterPanel>("permanent booster");
+		pc.gifts_go = Panel<Gifts>("gifts");
+		pc.invite_go = Panel<SelectFriendsDialog>("select friends");
+		pc.bonus_daily_go = Panel<BonusDaily>("daily bonus");
+		pc.settings_go = Panel<SettingsDialogNew>("settings");
+		pc.facebook_login_go = Panel<FacebookLoginPanel>("facebook login");
+		pc.crossPromoPanel = Panel<CrossPromoPanel>("cross promo");
+		pc.simple_message_go = Panel<SimpleMessageDialog>("simple message");
+		SimpleMessageDialog message = pc.simple_message_go.GetComponent<SimpleMessageDialog>();
+		message.pop_ups_controller = popups;
+		message.close_btn = Button("Close", pc.simple_message_go);
+		message.reload_btn = Button("OK", pc.simple_message_go);
+		pc.rate_us_go = Panel<RateUsPanel>("rate us");
+		// a level scene's controller it never uses: kept on a prefab, so that no blank one takes over AppConfig.popupsController
+		pc.rate_us_go.GetComponent<RateUsPanel>().pop_ups_controller = Engine.Prefab("unused").AddComponent<PopUpsControllerGame>();
+
+		GameObject map = Obj("Map panel");
+		Intro intro = map.AddComponent<Intro>();
+		map.AddComponent<RemoteManager>();
+		intro.pop_ups_controller = popups;
+		GameObject avatar = Engine.Prefab("avatar");
+		avatar.AddComponent<LevelPlaceholderAvatar>().collider = avatar.AddComponent<BoxCollider>();
+		intro.levelPlaceHolder_pf = MapLevel(null, avatar).gameObject;
+		GameObject pack = Engine.Prefab("Levels pack");
+		PlaceholdersPackManager ppm = pack.AddComponent<PlaceholdersPackManager>();
+		ppm.levels = new LevelPlaceholder[10];
+		for (int i = 0; i < ppm.levels.Length; i++)
+			ppm.levels[i] = MapLevel(pack, avatar);
+		intro.placeholdersPack_pf = pack;
+		intro.chest_pf = Engine.Prefab("chest");
+		intro.chest_pf.AddComponent<Chest>();
+		intro.coin_pf = Engine.Prefab("coin");
+		intro.coin_pf.AddComponent<UISprite>();
+		intro.coin_pf.AddComponent<TweenPosition>().enabled = false;
+		intro.jeep_pf = Engine.Prefab("jeep");
+		intro.jeep_pf.AddComponent<UIPanel>();
+		intro.jeep_pf.AddComponent<JeepAnimation>();
+
+		GameObject hud_go = Obj("HUD");
+		hud_go.AddComponent<AudioSource>();
+		HUD hud = hud_go.AddComponent<HUD>();
+		hud.pop_ups_controller = popups;
+		hud.coins_txt = Add<UILabel>("coins", hud_go).gameObject;
+		hud.life_txt = Add<UILabel>("lives", hud_go).gameObject;
+		hud.life_label_txt = Add<UILabel>("lives label", hud_go).gameObject;
+		hud.life_time_txt = Add<UILabel>("lives timer", hud_go).gameObject;
+		hud.add_coins = Button("Add coins", hud_go);
+		hud.add_life = Button("Add lives", hud_go);
+		hud.sound_btn_go = Toggle("Sound", hud_go);
+		hud.music_btn_go = Toggle("Music", hud_go);
+		hud.language_btn_go = Button("Settings", hud_go);
+		hud.show_gifts_btn_go = Button("Gifts", hud_go);
+		hud.story_btn_go = Button("Story", hud_go);
+		hud.fb_btn_go = Button("Facebook", hud_go);
+	}
+}

@@ -1,0 +1,6 @@
+public enum AvatarPosition
+{
+	Left,
+	Right,
+	Bottom
+}

@@ -1,0 +1,5 @@
+// What the reshuffle swaps between visible cards.
+public class MainCardProperties {
+	public string face;
+	public int color;
+}

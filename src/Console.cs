@@ -1,0 +1,5 @@
+using UnityEngine;
+
+// On-screen debug console (not shown in release builds).
+public class Console : MonoBehaviour {
+}

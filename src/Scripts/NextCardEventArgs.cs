@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+public class NextCardEventArgs {
+	public string card_value;
+	public string prev_card_value;
+	public List<string> cards_values;
+	public bool check_missed_move;
+	public bool reset_series;
+	public string add_remove;
+}

@@ -1,0 +1,47 @@
+using GameServerStandIn;
+using Xunit;
+
+// The Start scene: the login choice, the probe of the server, the guest's first run.
+public class StartTests
+{
+	[Fact]
+	public void StartOffersPlayAndGuest()
+	{
+		TestGame.Fresh();
+		GameHost.Start();
+		string screen = TestGame.Show();
+		Assert.Contains("[Login/registerUser/Play] Play", screen);
+		Assert.Contains("[Login/registerUser/Guest] Guest", screen);
+	}
+
+	[Fact]
+	public void ServerDownShowsConnectionProblemWhoseReloadRestarts()
+	{
+		GameServer server = TestGame.Fresh();
+		int port = server.Port;
+		server.Stop();
+		GameHost.Start();
+		Assert.Contains("Connection Problem", TestGame.Show());
+		Assert.DoesNotContain("Guest", TestGame.Show());
+
+		TestGame.Server = new GameServer().Start(port);
+		TestGame.Click("Reload");
+		GameHost.Wait(1);
+		Assert.Contains("Guest", TestGame.Show());
+	}
+
+	[Fact]
+	public void FirstRunGuestChoosesLanguageThenLoads()
+	{
+		TestGame.Fresh();
+		GameHost.Start();
+		TestGame.Click("Guest");
+		GameHost.Wait(1);
+		Assert.Contains("Select Language", TestGame.Show());
+		TestGame.Click("language 4");
+		TestGame.Click("Select");
+		Assert.Equal("es", TextUtil.Instance.current_language);
+		Assert.Contains("Loading...", TestGame.Show());
+		TestGame.WaitFor(() => AppModel.Instance.levels_library.Count >= 10);
+	}
+}
