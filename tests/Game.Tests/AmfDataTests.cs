@@ -46,4 +46,37 @@ public class AmfDataTests
 		Assert.Equal(("boost_undo", 300, 2, 4), (first.name, first.price, first.level, first.quantity));
 		Assert.Equal((8, "boost_elf", 0), (second.id, second.name, second.quantity));
 	}
+
+	[Fact]
+	public void LevelIsFilledAndItsPropertiesParsed()
+	{
+		Amf3Array stars = new Amf3Array();
+		stars.DenseArray.AddRange(new object[] { 1000, 2000, 3000 });
+		string properties = "{\"mode\":\"puzzle\",\"cards_deck\":\"20\",\"i_b_percent\":[\"0\",\"0\",\"0\"],\"i_b_moves\":\"5\",\"i_b_time\":\"10\","
+			+ "\"i_b_strength\":[\"1\",\"1\"],\"tasks\":[\"1\"],\"tasks_values\":[\"3\"],"
+			+ "\"cards\":[[0,100,50,0,\"false\",\"false\",[],1,\"\"],[1,100,100,0,\"true\",\"true\",[0],2,\"sand\"]]}";
+		LevelVO level = new LevelVO();
+		level.FillData(RoundTrip(Obj("number", 3, "area", 1, "stars", stars, "properties", properties)));
+		level.InitLevelData();
+
+		Assert.Equal((3, 1, 3000), (level.number, level.area, level.stars[2]));
+		Assert.Equal(new[] { 0, 1 }, level.tasks);
+		Assert.Equal(new[] { 0, 3 }, level.tasks_values);
+		Assert.Equal(2, level.cards.Count);
+		Assert.Equal(new[] { 0 }, level.cards[1].childs_ids);
+		Assert.True(level.cards[1].sand_mode && level.cards[1].face_up && !level.cards[0].activated);
+	}
+
+	[Fact]
+	public void AreaAndUserAreFilledWithHighScores()
+	{
+		AreaVO area = new AreaVO();
+		area.FillData(RoundTrip(Obj("number", 2, "name", "Jungle", "description", "", "coinPrize", 100, "cashPrize", 0, "owned", true)));
+		UserVO user = new UserVO();
+		user.FillData(RoundTrip(Obj("userId", "100002", "username", "Anna Smith", "treasures", 1, "overallScore", 9000, "maxLevel", 3, "highScores", "5000-3,4000-2")));
+
+		Assert.Equal((2, "Jungle", 100, true, 0), (area.number, area.name, area.coin_prize, area.owned, area.the_value));
+		Assert.Equal(("100002", 3, 9000), (user.user_id, user.max_level, user.overall_score));
+		Assert.Equal((4000, 2), (user.hi_scores[1], user.stars[1]));
+	}
 }
