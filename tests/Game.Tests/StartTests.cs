@@ -1,4 +1,5 @@
 using GameServerStandIn;
+using UnityEngine;
 using Xunit;
 
 // The Start scene: the login choice, the probe of the server, the guest's first run.
@@ -43,5 +44,40 @@ public class StartTests
 		Assert.Equal("es", TextUtil.Instance.current_language);
 		Assert.Contains("Loading...", TestGame.Show());
 		TestGame.WaitFor(() => AppModel.Instance.levels_library.Count >= 10);
+	}
+
+	static void GuestFirstRun()
+	{
+		GameHost.Start();
+		TestGame.Click("Guest");
+		GameHost.Wait(1);
+		TestGame.Click("Select");
+		TestGame.WaitFor(() => AppModel.Instance.levels_library.Count >= 10);
+	}
+
+	[Fact]
+	public void LevelsAreResyncedInTheBackgroundWhenTheirVersionChanged()
+	{
+		TestGame.Fresh();
+		GuestFirstRun();
+		Assert.False(PlayerPrefs.HasKey("levels_version"));
+		TestGame.WaitFor(() => PlayerPrefs.HasKey("levels_version"));
+		Assert.Equal("1", PlayerPrefs.GetString("levels_version"));
+	}
+
+	[Fact]
+	public void FacebookLoginOfAFormerGuestMergesItsProgress()
+	{
+		GameServer server = TestGame.Fresh();
+		GuestFirstRun();
+		server.State.Find("mobi", PlayerModel.Instance.mobi_id).MaxLevel = 5;
+
+		Engine.Reset();
+		GameHost.Start();
+		TestGame.Click("Play");
+		TestGame.WaitFor(() => AppModel.Instance.levels_library.Count >= 10);
+		Assert.Equal("fb", AppModel.Instance.user_type);
+		Assert.Equal("100001", PlayerModel.Instance.player.user_id);
+		Assert.Equal(5, server.State.Find("fb", "100001").MaxLevel);
 	}
 }
