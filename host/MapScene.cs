@@ -84,15 +84,11 @@ public static partial class Scenes
 		pc.gifts_go = Panel<Gifts>("gifts");
 		pc.invite_go = Panel<SelectFriendsDialog>("select friends");
 		pc.bonus_daily_go = Panel<BonusDaily>("daily bonus");
-		pc.settings_go = Panel<SettingsDialogNew>("settings");
+		pc.settings_go = SettingsPrefab();
 		pc.facebook_login_go = Panel<FacebookLoginPanel>("facebook login");
-		pc.crossPromoPanel = Panel<CrossPromoPanel>("cross promo");
-		pc.simple_message_go = Panel<SimpleMessageDialog>("simple message");
-		SimpleMessageDialog message = pc.simple_message_go.GetComponent<SimpleMessageDialog>();
-		message.pop_ups_controller = popups;
-		message.close_btn = Button("Close", pc.simple_message_go);
-		message.reload_btn = Button("OK", pc.simple_message_go);
-		pc.rate_us_go = Panel<RateUsPanel>("rate us");
+		pc.crossPromoPanel = CrossPromoPrefab();
+		pc.simple_message_go = SimpleMessagePrefab(popups);
+		pc.rate_us_go = RateUsPrefab();
 		// a level scene's controller it never uses: kept on a prefab, so that no blank one takes over AppConfig.popupsController
 		pc.rate_us_go.GetComponent<RateUsPanel>().pop_ups_controller = Engine.Prefab("unused").AddComponent<PopUpsControllerGame>();
 
@@ -131,8 +127,10 @@ public static partial class Scenes
 		hud.sound_btn_go = Toggle("Sound", hud_go);
 		hud.music_btn_go = Toggle("Music", hud_go);
 		hud.language_btn_go = Button("Settings", hud_go);
+		FlagButton(hud.language_btn_go);
 		hud.show_gifts_btn_go = Button("Gifts", hud_go);
 		hud.story_btn_go = Button("Story", hud_go);
 		hud.fb_btn_go = Button("Facebook", hud_go);
+		LanguageSelectorButton(hud_go, pc);
 	}
 }

@@ -8,6 +8,8 @@ public static partial class Scenes
 	{
 		Engine.RegisterScene("Start", BuildStart);
 		Engine.RegisterScene("MapScene", BuildMap);
+		Engine.RegisterScene("LevelScene", BuildLevel);
+		Engine.RegisterScene("Story", BuildStory);
 	}
 
 	// The waiting overlay: a dimming background and a sand-glass.
