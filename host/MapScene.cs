@@ -77,13 +77,13 @@ public static partial class Scenes
 		pc.pre_level_puzzle = PreLevelPrefab("pre-level", false);
 		pc.pre_level_puzzle_tablet = PreLevelPrefab("pre-level tablet", true);
 		pc.connectionProblemPanel = ConnectionProblemPrefab();
-		pc.buy_life = Panel<BuyLife>("buy lives");
-		pc.buy_coins = Panel<BuyCoins>("buy coins");
-		pc.buy_cash = Panel<BuyCash>("buy cash");
+		pc.buy_life = ShopPrefab<BuyLife>("buy lives");
+		pc.buy_coins = ShopPrefab<BuyCoins>("buy coins");
+		pc.buy_cash = ShopPrefab<BuyCash>("buy cash");
 		pc.permanent_booster_panel = Panel<PermanentBoosterPanel>("permanent booster");
 		pc.gifts_go = Panel<Gifts>("gifts");
 		pc.invite_go = Panel<SelectFriendsDialog>("select friends");
-		pc.bonus_daily_go = Panel<BonusDaily>("daily bonus");
+		pc.bonus_daily_go = DailyBonusPrefab();
 		pc.settings_go = SettingsPrefab();
 		pc.facebook_login_go = Panel<FacebookLoginPanel>("facebook login");
 		pc.crossPromoPanel = CrossPromoPrefab();

@@ -32,9 +32,9 @@ public class StartTests
 	}
 
 	[Fact]
-	public void FirstRunGuestChoosesLanguageThenLoads()
+	public void FirstRunGuestChoosesLanguageThenLoadsStraightIntoLevelOne()
 	{
-		TestGame.Fresh();
+		GameServer server = TestGame.Fresh();
 		GameHost.Start();
 		TestGame.Click("Guest");
 		GameHost.Wait(1);
@@ -42,8 +42,10 @@ public class StartTests
 		TestGame.Click("language 4");
 		TestGame.Click("Select");
 		Assert.Equal("es", TextUtil.Instance.current_language);
-		Assert.Contains("Loading...", TestGame.Show());
-		TestGame.WaitFor(() => AppModel.Instance.levels_library.Count >= 10);
+		TestGame.WaitFor(() => Application.loadedLevelName == "LevelScene");
+		Assert.Equal(1, LevelModel.Instance.current_level);
+		Assert.Equal(4, (int)server.State.Find("mobi", PlayerModel.Instance.mobi_id).Lives);
+		Assert.True(System.IO.File.Exists(System.IO.Path.Combine(Application.persistentDataPath, "levels.bin")));
 	}
 
 	static void GuestFirstRun()

@@ -1060,7 +1060,7 @@ public class Game : MonoBehaviour {
 					NGUITools.SetActive(c.gameObject, false);
 
 					if (_game_over == false) {
-						_table_with_cards_cs.CheckGameOver();
+						_game_over = _table_with_cards_cs.CheckGameOver();
 					}
 					if (_game_over) {
 						TableFinished();

@@ -169,7 +169,7 @@ public class TableWithCards : MonoBehaviour {
 
         yield return new WaitForSeconds(0.2f);
 
-        LevelModel.Instance.is_paused = false;
+        LevelModel.Instance.PauseLevel(false);
     }
     IEnumerator WaitForAllCards() {
         yield return new WaitForSeconds(3f);
