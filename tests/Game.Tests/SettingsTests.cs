@@ -1,58 +1,120 @@
+using System;
 using System.IO;
 using GameServerStandIn;
 using UnityEngine;
 using Xunit;
 
+// The settings dialog (language, contact, quit, more games), rate us, the connection problem on the map, the story.
 public class SettingsTests
 {
-	static void Dump(string f) { System.IO.File.WriteAllText("/tmp/htest/" + f, TestGame.Show()); }
-
-	static GameServer ToMap()
+	// What the phone stand-ins (e-mail composer, review prompt, Quit) log while the action runs.
+	static string Logged(Action action)
 	{
-		GameServer server = TestGame.Fresh(3);
-		server.State.Guest(SystemInfo.deviceUniqueIdentifier).BonusDay = (int)(server.Now / 86400);
-		GameHost.Start();
-		TestGame.Click("Guest");
-		GameHost.Wait(1);
-		TestGame.Click("Select");
-		TestGame.WaitFor(() => GameObject.Find("Level 3") != null);
-		return server;
+		TextWriter was = System.Console.Out;
+		StringWriter log = new StringWriter();
+		System.Console.SetOut(log);
+		try { action(); } finally { System.Console.SetOut(was); }
+		return log.ToString();
+	}
+
+	static void OpenSettings()
+	{
+		TestGame.Click("Settings");
+		GameHost.Wait(0.5f);
 	}
 
 	[Fact]
-	public void ExploreS()
+	public void AFlagRestartsTheGameInItsLanguage()
 	{
-		var w = new System.IO.StreamWriter("/tmp/htest/log2.txt"); w.AutoFlush = true; System.Console.SetError(w); System.Console.SetOut(w);
-		ToMap();
-		TestGame.Click("Settings");
-		GameHost.Wait(1);
-		Dump("settings.txt");
+		MapTests.ToMap(3);
+		TestGame.WaitFor(() => PlayerPrefs.HasKey("levels_version"));
+		OpenSettings();
 		TestGame.Click("flag de");
 		GameHost.Wait(1);
-		Dump("de1.txt");
+		Assert.Equal("de", PlayerPrefs.GetString("s_t_lang" + AppConfig.Instance.app_version));
+		Assert.Contains("[Login/registerUser/Guest] Guest", TestGame.Show());
+
 		TestGame.Click("Guest");
-		GameHost.Wait(1);
-		Dump("de2.txt");
-		GameHost.Wait(10);
-		Dump("de3.txt");
+		TestGame.WaitFor(() => GameHost.Find("Level 3") != null);
+		Assert.Equal("de", TextUtil.Instance.current_language);
+		Assert.Contains("[de] Full", TestGame.Show());
+		Assert.Contains("flag de", TestGame.Show());
 	}
 
 	[Fact]
-	public void ExploreStory()
+	public void ContactUsWritesToSupportAndQuitQuits()
 	{
-		var w = new System.IO.StreamWriter("/tmp/htest/log3.txt"); w.AutoFlush = true; System.Console.SetError(w); System.Console.SetOut(w);
-		ToMap();
+		MapTests.ToMap(3);
+		OpenSettings();
+		string log = Logged(() => TestGame.Click("Contact us"));
+		Assert.Contains("e-mail composer to support@cardgame.example: Mobile App feedback from Guest (" + PlayerModel.Instance.player.user_id + ")", log);
+		Assert.Contains("[Application] Quit", Logged(() => TestGame.Click("Quit")));
+	}
+
+	[Fact]
+	public void MoreGamesShowsTheCrossPromoUntilClosed()
+	{
+		MapTests.ToMap(3);
+		OpenSettings();
+		TestGame.Click("More games");
+		GameHost.Wait(1);
+		Assert.Null(GameHost.Find("settings(Clone)"));
+		Assert.Contains("[Pop ups panel/cross promo(Clone)/Play]", TestGame.Show());
+		Assert.Contains("Try Another Game!", TestGame.Show());
+		TestGame.Click("cross promo(Clone)/Close");
+		GameHost.Wait(1);
+		Assert.DoesNotContain("cross promo", TestGame.Show());
+	}
+
+	[Fact]
+	public void RateUsIsOfferedAfterEveryTenthLevelUntilRated()
+	{
+		MapTests.ToMap(11);
+		Assert.DoesNotContain("rate us", TestGame.Show());
+		LevelModel.Instance.current_level = 10; // back from level 10, as the Result panel leaves it
+		Application.LoadLevel("MapScene");
+		TestGame.WaitFor(() => GameHost.Find("rate us(Clone)/Rate") != null, 5);
+		Assert.Contains("review prompt", Logged(() => TestGame.Click("Rate")));
+		Assert.Equal(1, PlayerPrefs.GetInt("ratedUs"));
+
+		Application.LoadLevel("MapScene");
+		TestGame.WaitFor(() => GameHost.Find("Level 11") != null);
+		Assert.DoesNotContain("rate us", TestGame.Show());
+	}
+
+	[Fact]
+	public void ConnectionProblemOnTheMapCloses()
+	{
+		MapTests.ToMap(3);
+		TestGame.Server.Stop();
+		ChronoModel.Instance.life_refill_time = ChronoModel.Instance.current_time + 0.5; // a lives refresh that fails
+		TestGame.WaitFor(() => GameHost.Find("connection problem(Clone)") != null, 5);
+		Assert.Contains("Please check your internet connection", TestGame.Show());
+		TestGame.Click("connection problem(Clone)/Close");
+		Assert.DoesNotContain("Please check your internet connection", TestGame.Show());
+		Assert.NotNull(GameHost.Find("Level 3"));
+	}
+
+	[Fact]
+	public void StoryShowsItsDownloadedPicturesAndReturnsToTheMap()
+	{
+		MapTests.ToMap(3);
 		TestGame.Click("Story");
-		GameHost.Wait(0.1f);
-		Dump("story0.txt");
-		GameHost.Wait(3);
-		Dump("story1.txt");
+		TestGame.WaitFor(() => TestGame.Show().Contains("picture 1 of 4: 320x200"), 5);
+		Assert.Contains("Long ago, the animals of the savanna played cards every night.", TestGame.Show());
+		for (int n = 1; n <= 4; n++)
+			Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "story_" + n + ".png")));
+		Assert.Null(GameHost.Find("StoryPanel/Left"));
+
 		TestGame.Click("Right");
 		GameHost.Wait(1);
-		Dump("story2.txt");
-		File.WriteAllText("/tmp/htest/files.txt", string.Join("\n", Directory.GetFiles(Application.persistentDataPath)));
+		Assert.Contains("picture 2 of 4: 320x200", TestGame.Show());
+		TestGame.Click("Left");
+		GameHost.Wait(1);
+		Assert.Contains("picture 1 of 4", TestGame.Show());
+
 		TestGame.Click("Close");
-		GameHost.Wait(3);
-		Dump("story3.txt");
+		TestGame.WaitFor(() => GameHost.Find("Level 3") != null);
+		Assert.Null(GameObject.Find("StoryPanel"));
 	}
 }
