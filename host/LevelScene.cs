@@ -81,6 +81,7 @@ public static partial class Scenes
 		}
 		r.friends_list_go = Obj("friends", go);
 		r.friends_list_go.AddComponent<UIPanel>();
+		FriendsListOn(r.friends_list_go);
 		return go;
 	}
 
@@ -97,14 +98,17 @@ public static partial class Scenes
 		GameObject popups = Obj("Pop ups panel");
 		popups.AddComponent<AudioSource>();
 		PopUpsControllerGame pc = popups.AddComponent<PopUpsControllerGame>();
-		pc.waiting = ((PopUpsControllerBase)pc).waiting = Waiting(popups);
-		pc.tutorialPanel = Add<TutorialPanelManager>("tutorialPanel", popups, false);
+		pc.waiting = Waiting(popups);
+		pc.tutorialPanel = LevelTutorialPanel(popups);
 		pc.result = ResultPrefab("result", true);
 		pc.result_mobile = ResultPrefab("result mobile", false);
 		pc.game_over_go = GameOverPrefab("game over", "Game over");
 		pc.completed_go = GameOverPrefab("completed", "Completed");
 		pc.connectionProblemPanel = ConnectionProblemPrefab();
 		pc.buy_coins = Panel<BuyCoins>("buy coins");
+		pc.facebook_login_go = FacebookLoginPrefab();
+		pc.invite_go = SelectFriendsPrefab();
+		pc.friendpassed = FriendPassedPrefab();
 		pc.task_panel_go = Panel<TaskPanel>("task panel");
 		pc.task_panel_go.AddComponent<PanelPositionInit>();
 		pc.task_panel_go.GetComponent<TaskPanel>().play_btn_go = Btn("Play", pc.task_panel_go);
@@ -129,6 +133,8 @@ public static partial class Scenes
 		GameObject game_go = Obj("Game");
 		game_go.AddComponent<RemoteManager>();
 		Game game = game_go.AddComponent<Game>();
+		game.tutorial_view_pf = game.tutorial_view_mobile_pf = TutorialViewPrefab("tutorial view");
+		pc.tutorialPanel.game = game;
 		game.pop_ups_controller = popups;
 		game.undo_btn_go = Btn("Undo", game_go);
 		game.undo_btn_go.AddComponent<UndoBtn>().click_sender = game.undo_btn_go.GetComponent<ClickSender>();
@@ -138,9 +144,9 @@ public static partial class Scenes
 		game.points = Add<PointsIngame>("points", game_go);
 		game.points.number = Captioned("score", game.points.gameObject, "score ");
 		game.series_counter = Obj("streak", game_go);
-		game.series_counter.AddComponent<SeriesCounter>().streak_lbl = game.series_counter.AddComponent<UILabel>();
+		game.series_counter.AddComponent<SeriesCounter>().streak_lbl = Captioned("count", game.series_counter, "streak ");
 		game.level_time = Obj("time", game_go);
-		game.level_time.AddComponent<LevelTime>().time_lbl = game.level_time.AddComponent<UILabel>();
+		game.level_time.AddComponent<LevelTime>().time_lbl = Captioned("clock", game.level_time, "time ");
 
 		TaskInfo ti = Add<TaskInfo>("Task_info", game_go);
 		game.task_info = ti.gameObject;
@@ -166,9 +172,11 @@ public static partial class Scenes
 		Looks("open card look", deck.gameObject, () => "open card " + deck.slot_1.OpenCardFace());
 		deck.slot_2 = Add<Slot>("slot 2", deck.gameObject);
 		deck.slot_3 = Add<Slot>("slot 3", deck.gameObject);
+		Looks("slots look", deck.gameObject, () => "slot 2 " + deck.slot_2.OpenCardFace() + ", slot 3 " + deck.slot_3.OpenCardFace());
 		JokerContainer jokers = Add<JokerContainer>("jokers", deck.gameObject);
 		jokers.card_cont_pf = card;
 		deck.joker_container = jokers.gameObject;
+		pc.tutorialPanel.joker = jokers;
 
 		TableWithCards table = Add<TableWithCards>("Table_with_cards", game_go);
 		game.table_with_cards = table.gameObject;
@@ -182,6 +190,7 @@ public static partial class Scenes
 		hud_go.AddComponent<RemoteManager>();
 		HUDGame hud = hud_go.AddComponent<HUDGame>();
 		table.hud_game = hud_go;
+		pc.tutorialPanel.hud = hud;
 		hud.game = game;
 		hud.pop_ups_controller = popups;
 		hud.table_with_cards = table.gameObject;
@@ -191,5 +200,6 @@ public static partial class Scenes
 		hud.exit_btn_go = Btn("Exit", hud_go);
 		hud.sound_btn_go = Toggle("Sound", hud_go);
 		hud.music_btn_go = Toggle("Music", hud_go);
+		LevelBoosters(game, hud, table, pc);
 	}
 }

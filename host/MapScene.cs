@@ -63,7 +63,7 @@ public static partial class Scenes
 		p.booster_6 = PreLevelBooster("booster_6", go);
 		p.friends_list_go = Obj("friends", go);
 		p.friends_list_go.AddComponent<UIPanel>();
-		p.friends_list_go.AddComponent<FriendsList>();
+		FriendsListOn(p.friends_list_go);
 		return go;
 	}
 
@@ -72,8 +72,8 @@ public static partial class Scenes
 		GameObject popups = Obj("Pop ups panel");
 		popups.AddComponent<AudioSource>();
 		PopUpsController pc = popups.AddComponent<PopUpsController>();
-		pc.waiting = ((PopUpsControllerBase)pc).waiting = Waiting(popups);
-		pc.tutorialPanel = Add<PreLevelTutorialPanelManager>("tutorialPanel", popups, false);
+		pc.waiting = Waiting(popups);
+		pc.tutorialPanel = PreLevelTutorialPanel(popups);
 		pc.pre_level_puzzle = PreLevelPrefab("pre-level", false);
 		pc.pre_level_puzzle_tablet = PreLevelPrefab("pre-level tablet", true);
 		pc.connectionProblemPanel = ConnectionProblemPrefab();
@@ -81,11 +81,11 @@ public static partial class Scenes
 		pc.buy_coins = ShopPrefab<BuyCoins>("buy coins");
 		pc.buy_cash = ShopPrefab<BuyCash>("buy cash");
 		pc.permanent_booster_panel = Panel<PermanentBoosterPanel>("permanent booster");
-		pc.gifts_go = Panel<Gifts>("gifts");
-		pc.invite_go = Panel<SelectFriendsDialog>("select friends");
+		pc.gifts_go = GiftsPrefab();
+		pc.invite_go = SelectFriendsPrefab();
 		pc.bonus_daily_go = DailyBonusPrefab();
 		pc.settings_go = SettingsPrefab();
-		pc.facebook_login_go = Panel<FacebookLoginPanel>("facebook login");
+		pc.facebook_login_go = FacebookLoginPrefab();
 		pc.crossPromoPanel = CrossPromoPrefab();
 		pc.simple_message_go = SimpleMessagePrefab(popups);
 		pc.rate_us_go = RateUsPrefab();
@@ -97,7 +97,7 @@ public static partial class Scenes
 		map.AddComponent<RemoteManager>();
 		intro.pop_ups_controller = popups;
 		GameObject avatar = Engine.Prefab("avatar");
-		avatar.AddComponent<LevelPlaceholderAvatar>().collider = avatar.AddComponent<BoxCollider>();
+		FriendAvatar(avatar);
 		intro.levelPlaceHolder_pf = MapLevel(null, avatar).gameObject;
 		GameObject pack = Engine.Prefab("Levels pack");
 		PlaceholdersPackManager ppm = pack.AddComponent<PlaceholdersPackManager>();

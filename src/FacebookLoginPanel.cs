@@ -27,7 +27,7 @@ public class FacebookLoginPanel : MonoBehaviour
 	void Show ()
 	{
 		if (_pop_ups_controller == null) {
-			_pop_ups_controller = GameObject.Find("Pop ups panel").GetComponent<PopUpsController>();
+			_pop_ups_controller = GameObject.Find("Pop ups panel").GetComponent<PopUpsControllerBase>();
 		}
 		
 		StartCoroutine(ShowIE());

@@ -366,12 +366,19 @@ public class TutorialPanelManager : MonoBehaviour {
 		textPanel.SetDescription(TextUtil.Instance.GetText("info_unravel_double_play_cards"));
 	}
 
+	// the cure button HUDGame.SetCures gave this cure (cure_1..3 in the order of the level's obstacles)
+	GameObject CureButton (string cure) {
+		foreach (GameObject go in new GameObject[] { this.hud.cure_2, this.hud.cure_3 })
+			if (go.GetComponent<CureBtn>()._cure_type == cure) return go;
+		return this.hud.cure_1;
+	}
+
 	void Tutorial19Step1Action () {
 		
 		this.hud.tutorialMode = true;
 		ClickSenderEvent cse = new ClickSenderEvent();
 		cse.id = AppConfig.BOOST_CURE_ALL_COBEWEB;
-		cse.clicked_game_object = this.hud.cure_3;
+		cse.clicked_game_object = this.CureButton(cse.id);
 		this.hud.CureAction(cse);
 		this.hud.tutorialMode = false;
 		NGUITools.SetActive(this.gameObject, false);
@@ -413,7 +420,7 @@ public class TutorialPanelManager : MonoBehaviour {
 		this.hud.tutorialMode = true;
 		ClickSenderEvent cse = new ClickSenderEvent();
 		cse.id = AppConfig.BOOST_CURE_ALL_WAX;
-		cse.clicked_game_object = this.hud.cure_2;
+		cse.clicked_game_object = this.CureButton(cse.id);
 		this.hud.CureAction(cse);
 		this.hud.tutorialMode = false;
 		NGUITools.SetActive(this.gameObject, false);
@@ -554,7 +561,7 @@ public class TutorialPanelManager : MonoBehaviour {
 		
 		yield return new WaitForSeconds(0.1f);
 
-		Vector3 tutPos = this.hud.cure_2.transform.localPosition + new Vector3(-302f, 60f, 0f) * AppConfig.Instance.dialogsMulty;
+		Vector3 tutPos = this.CureButton(AppConfig.BOOST_CURE_ALL_WOOD).transform.localPosition + new Vector3(-302f, 60f, 0f) * AppConfig.Instance.dialogsMulty;
 		tutPos.y -= Screen.height * 0.5f * AppConfig.Instance.pixelSize;
 		tutPos.z = -10;
 		this.tutorialCircle.transform.localPosition = tutPos;
@@ -581,7 +588,7 @@ public class TutorialPanelManager : MonoBehaviour {
 		this.hud.tutorialMode = true;
 		ClickSenderEvent cse = new ClickSenderEvent();
 		cse.id = AppConfig.BOOST_CURE_ALL_WOOD;
-		cse.clicked_game_object = this.hud.cure_2;
+		cse.clicked_game_object = this.CureButton(cse.id);
 		this.hud.CureAction(cse);
 		this.hud.tutorialMode = false;
 		NGUITools.SetActive(this.gameObject, false);

@@ -132,6 +132,11 @@ public class HUDGame : MonoBehaviour {
 		cs = music_btn_go.GetComponent<ClickSender>();
 		cs.MouseClick += this.MusicToggle;
 		
+		wizard.GetComponent<ClickSender>().MouseClick += this.BoosterWizard; wizard.GetComponent<OnDemandBooster>().ItemName = AppConfig.BOOST_WIZARD;
+		goblin.GetComponent<ClickSender>().MouseClick += this.BoosterGoblin; goblin.GetComponent<OnDemandBooster>().ItemName = AppConfig.BOOST_GOBLIN;
+		dwarf.GetComponent<ClickSender>().MouseClick += this.BoosterDwarf; dwarf.GetComponent<OnDemandBooster>().ItemName = AppConfig.BOOST_DWARF;
+		elf.GetComponent<ClickSender>().MouseClick += this.BoosterElf; elf.GetComponent<OnDemandBooster>().ItemName = AppConfig.BOOST_ELF;
+		
 		sound_btn_go.GetComponent<ToggleVisual>().TurnOn(AppModel.Instance.Sound);
 		music_btn_go.GetComponent<ToggleVisual>().TurnOn(AppModel.Instance.Music);
 		         
@@ -645,7 +650,7 @@ public class HUDGame : MonoBehaviour {
 			
 			ExecuteWizardBoost( new GameEventArgs() );
 			
-		} else if ( booster_name == AppConfig.BOOST_SHOW_ALL_CARDS ) {		// ONE SECOND
+		} else if ( booster_name == AppConfig.BOOST_SHOW_ALL_CARDS || booster_name == AppConfig.BOOST_GOBLIN ) {		// ONE SECOND
 			
 			OnDemandBooster _booster_goblin = goblin.GetComponent<OnDemandBooster>();
 			_booster_goblin.ShowAction();
@@ -659,7 +664,7 @@ public class HUDGame : MonoBehaviour {
 				_pop_ups_controller_cs.Audio_Source.PlayOneShot( AppConfig.Instance.GetClipByName("goblin") );
 
 
-		} else if ( booster_name == AppConfig.BOOST_TAKE_AWAY_CARDS ) {			// TWO OPEN CARDS
+		} else if ( booster_name == AppConfig.BOOST_TAKE_AWAY_CARDS || booster_name == AppConfig.BOOST_DWARF ) {			// TWO OPEN CARDS
 			
 			OnDemandBooster _booster_dwarf = dwarf.GetComponent<OnDemandBooster>();
 			_booster_dwarf.ShowAction();
@@ -698,6 +703,12 @@ public class HUDGame : MonoBehaviour {
 			
 			game.ElfBooster();
 			
+		} else if ( booster_name == AppConfig.BOOST_VERTICAL_EXPLOSIVES ) {	// DRAGON: A WHOLE COLUMN
+			GameEventArgs gea = new GameEventArgs();
+			gea.list_card = tableCS.AddExplosivesVertical();
+			ExecuteDragonBoost(gea);
+		} else if ( booster_name == AppConfig.BOOST_HORIZONTAL_EXPLOSIVES ) {	// VIKING: EVERY FRONT CARD
+			ExecuteVikingBoost(null);
 		} else if ( booster_name == AppConfig.BOOST_CURE_ALL_WAX ) {
 			
 			_pop_ups_controller_cs.Audio_Source.PlayOneShot( AppConfig.Instance.GetClipByName("wax-cure") );
@@ -906,7 +917,7 @@ public class HUDGame : MonoBehaviour {
 		List<Card> cards_list = gae.list_card;
 		
 		for (int i = 0; i < cards_list.Count; i++) {
-			game.KillCardBlitz(cards_list[i]);
+			if (!cards_list[i].killed) game.KillCardBlitz(cards_list[i]);
 			
 		}
 		

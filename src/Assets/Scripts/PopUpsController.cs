@@ -13,7 +13,6 @@ public class PopUpsController : PopUpsControllerBase
     public GameObject permanent_booster_panel;
     public GameObject gifts_go;
     public GameObject invite_go;
-    public WaitingManager waiting;
     public GameObject bonus_daily_go;
     public GameObject language_go;
     public GameObject settings_go;

@@ -22,7 +22,6 @@ public class PopUpsControllerGame : PopUpsControllerBase
     public GameObject end_booster;
     public GameObject game_paused;
     public GameObject end_game;
-    public WaitingManager waiting;
 	public GameObject tutorial_go;
 	public GameObject game_over_go;
 	public GameObject completed_go;

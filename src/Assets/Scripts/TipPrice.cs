@@ -46,7 +46,7 @@ public class TipPrice : MonoBehaviour {
 		if (icon_type == "cash") {
 			NGUITools.SetActive(cash_icon_go, true);
 		}
-		else if (icon_type == "coin") {
+		else if (icon_type == "coin" || icon_type == "coins") {
 			NGUITools.SetActive(coin_icon_go, true);
 		}
 	}

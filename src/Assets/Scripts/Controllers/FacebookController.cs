@@ -116,7 +116,7 @@ public class FacebookController : Prime31.MonoBehaviourGUI
 
 				fr.photo_Path = imgPath;
 
-				PlayerModel.Instance.facebook_friends.Add(fr.user_id, fr);
+				PlayerModel.Instance.facebook_friends[fr.user_id] = fr;
 				AddToFriendsIfNotExists(fr);
 			}
 			
@@ -172,8 +172,8 @@ public class FacebookController : Prime31.MonoBehaviourGUI
 
 				fr.photo_Path = imgPath;
 
-				PlayerModel.Instance.facebook_friends.Add(fr.user_id, fr);
-				PlayerModel.Instance.random_friends.Add(fr.user_id, fr);
+				PlayerModel.Instance.facebook_friends[fr.user_id] = fr;
+				PlayerModel.Instance.random_friends[fr.user_id] = fr;
 			}			
 		});
 	}
@@ -629,7 +629,7 @@ public class FacebookController : Prime31.MonoBehaviourGUI
 			var to = d["to"] as Dictionary<string, object>;
 			string toFBID = to["id"].ToString();
 						
-			if (toFBID != Instance.UserId)
+			if (toFBID != PlayerModel.Instance.player.user_id)
 			{
 				Debug.Log("[FacebookController] [UpdateGifts] to user ID not equal to UserController.Instance.fbID. to[id] = " + to["id"].ToString() + " | UserController.Instance.fbID = " + Instance.UserId);
 				continue;

@@ -135,7 +135,7 @@ public class Game : MonoBehaviour {
 		_series_counter_cs.turnBonus();
 
       int number_of_deck_cards = LevelModel.Instance.level.cards_deck;
-      int number_of_table_cards = LevelModel.Instance.level.cards.Count;
+      int number_of_table_cards = LevelModel.Instance.level.mode == "blitz" ? LevelModel.Instance.level.cards_table : LevelModel.Instance.level.cards.Count;
 
       int cards_in_game = number_of_deck_cards + number_of_table_cards;
       //random faces
@@ -164,6 +164,8 @@ public class Game : MonoBehaviour {
       	_table_with_cards_cs.BuildMePuzzle(table_faces, _task_info_cs, false);
 		if (LevelModel.Instance.level.mode == "puzzle") {
 	   		_table_with_cards_cs.CardSelected += CheckMatch;	
+		}else{
+			_table_with_cards_cs.CardSelected += CheckMatchBlitz;
 		}
 
    		ClickSender cs = null;
@@ -192,6 +194,9 @@ public class Game : MonoBehaviour {
 					_series_counter_cs.task_value = LevelModel.Instance.level.tasks_values[i];
 	   			}
 			}
+		}else{
+			_level_time_cs.Begin(LevelModel.Instance.level.level_time);
+			_level_time_cs.TimeFinishedEv += TimeFinished;
 		}
 
    		reshuffle_btn_go.transform.localScale = new Vector3(1.4f, 1.4f, 1f);
@@ -225,6 +230,8 @@ public class Game : MonoBehaviour {
 
    		if (LevelModel.Instance.level.mode == "puzzle") {
    			Panels();
+		}else{
+			StartCoroutine(UnpauseIn2Secs());
 		}
 
    		AppModel.Instance.DataUpdate += AppModelUpdated;
@@ -903,6 +910,18 @@ public class Game : MonoBehaviour {
 		Tut_2_6();
    }
 
+	// blitz: a front card matching an open slot goes onto that slot
+	void CheckMatchBlitz(Card c) {
+		RemoveAllTutorialViews();
+		int slot_id = _deck_cs.CheckComparedCards(c);
+		if (slot_id == 0) { c.ShakeMe(); return; }
+		_series_counter_cs.UpdateS(++_cards_in_a_row);
+		Vector3 start = c.transform.localPosition - new Vector3(75 * AppConfig.Instance.dialogsMulty, -Screen.height * 0.5f * AppConfig.Instance.pixelSize + (100 - 45) * AppConfig.Instance.dialogsMulty, 0);
+		_deck_cs.AddAndMoveCardToSlot(c, start, slot_id, _table_with_cards_cs.max_depth + 100);
+		KillCardBlitz(c);
+		CheckTimeLine();
+	}
+
 	public void CheckTimeLine() {
 		if (_table_with_cards_cs.CheckTimeLine()) {
 			_level_time_cs.AddTime(LevelModel.Instance.level.time_bonus, 0);
@@ -1057,6 +1076,7 @@ public class Game : MonoBehaviour {
 					if (c.Key) {		
 						_deck_cs.OpenSlot();
 					}
+					if (c.booster == AppConfig.BOOST_EXTRA_JOKER) { _deck_cs.ExtraJoker(); }
 					NGUITools.SetActive(c.gameObject, false);
 
 					if (_game_over == false) {
@@ -1380,7 +1400,7 @@ public class Game : MonoBehaviour {
 		}else{
 			LevelModel.Instance.goal_cards_collected = true;
 		}
-		LevelModel.Instance.deck_remaining_cards = _deck_cs.NumberOfRemainingCards();
+		LevelModel.Instance.deck_remaining_cards = _deck_cs._selected_card_id + 1;
 		LevelModel.Instance.table_remaining_cards = _table_with_cards_cs.RemainingCards();
 		LevelModel.Instance.joker_used = _deck_cs.joker_used;
 		LevelModel.Instance.max_streak = _series_counter_cs.max_streak;

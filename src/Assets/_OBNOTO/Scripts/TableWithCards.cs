@@ -70,11 +70,13 @@ public class TableWithCards : MonoBehaviour {
         _tcc_cs.min_depth = min_depth;
         _tcc_cs.task_info = task_info;
         _tcc_cs.AddCards(LevelModel.Instance.level.cards, faces, card_cont_pf, wild_cards_on);
+        if (LevelModel.Instance.level.mode == "blitz") _tcc_cs.AddCards(faces, card_cont_pf); // the columns (no puzzle cards above)
 
         // actions
         for (int i = 0; i < _cards_quantity; i++) {
             Card temp_card = _tcc_cs.GetCard(i);
             temp_card.table = this;
+            temp_card.name = "card_" + i;
             temp_card.MouseOver += new Card.SendClick(SelectedCard);
         }
 
@@ -118,8 +120,6 @@ public class TableWithCards : MonoBehaviour {
         _start_animation_finished = true;
         if (LevelModel.Instance.level.mode == "blitz") {
             StartCoroutine(WaitForAllCards());
-            if (CheckTimeLine()) {
-            }
         }else{
             _hud_game.game.HighlightMatchedCards();
         }
@@ -174,6 +174,7 @@ public class TableWithCards : MonoBehaviour {
     IEnumerator WaitForAllCards() {
         yield return new WaitForSeconds(3f);
 
+        CheckTimeLine(); // the dealt cards have landed
         _hud_game.game.Tut_Blitz();
     }
     

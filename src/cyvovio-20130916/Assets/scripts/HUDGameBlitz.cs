@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using System;
 using Amf;
+using GameBlitz = Game;
+using TableWithCardsBlitz = TableWithCards;
 
 public class HUDGameBlitz : MonoBehaviour
 {
@@ -406,7 +408,7 @@ public class HUDGameBlitz : MonoBehaviour
         List<Card> list_cm = table_with_cards_cs.AddExplosivesHorizontal();
         for (int i = 0; i < list_cm.Count; i++)
         {
-            game_cs.KillCard(list_cm[i]);
+            game_cs.KillCardBlitz(list_cm[i]);
         }
         game_cs.CheckTimeLine();
     }
@@ -417,7 +419,7 @@ public class HUDGameBlitz : MonoBehaviour
         List<Card> list_cm = gae.list_card;
         for (int i = 0; i < list_cm.Count; i++)
         {
-            game_cs.KillCard(list_cm[i]);
+            game_cs.KillCardBlitz(list_cm[i]);
         }
         game_cs.CheckTimeLine();
     }

@@ -212,7 +212,7 @@ public class PreLevelTutorialPanelManager : MonoBehaviour
         NGUITools.SetActive(this.tutorialCircle.gameObject, false);
 
         ClickSenderEvent cse = new ClickSenderEvent();
-        cse.id_int = 3;
+        cse.id_int = 0;
         cse.id = AppConfig.BOOST_TAKE_AWAY_CARDS;
         this.preLevelPanel.SelectBooster(cse);
 
@@ -396,7 +396,7 @@ public class PreLevelTutorialPanelManager : MonoBehaviour
         NGUITools.SetActive(this.tutorialCircle.gameObject, false);
 
         ClickSenderEvent cse = new ClickSenderEvent();
-        cse.id_int = 0;
+        cse.id_int = 2;
         cse.id = AppConfig.BOOST_SHOW_ALL_CARDS;
         this.preLevelPanel.SelectBooster(cse);
 
@@ -488,7 +488,7 @@ public class PreLevelTutorialPanelManager : MonoBehaviour
         NGUITools.SetActive(this.tutorialCircle.gameObject, false);
 
         ClickSenderEvent cse = new ClickSenderEvent();
-        cse.id_int = 0;
+        cse.id_int = 3;
         cse.id = AppConfig.BOOST_EXTRA_CARDS;
         this.preLevelPanel.SelectBooster(cse);
 
@@ -580,7 +580,7 @@ public class PreLevelTutorialPanelManager : MonoBehaviour
         NGUITools.SetActive(this.tutorialCircle.gameObject, false);
 
         ClickSenderEvent cse = new ClickSenderEvent();
-        cse.id_int = 0;
+        cse.id_int = 4;
         cse.id = AppConfig.BOOST_ELF;
         this.preLevelPanel.SelectBooster(cse);
 
@@ -672,7 +672,7 @@ public class PreLevelTutorialPanelManager : MonoBehaviour
         NGUITools.SetActive(this.tutorialCircle.gameObject, false);
 
         ClickSenderEvent cse = new ClickSenderEvent();
-        cse.id_int = 0;
+        cse.id_int = 5;
         cse.id = AppConfig.BOOST_EXTRA_TIME;
         this.preLevelPanel.SelectBooster(cse);
 

@@ -8,6 +8,7 @@ public class TutorialTextPanelManager : MonoBehaviour
 
 	public void SetTitle(string text)
 	{
+		NGUITools.SetActive(gameObject, true);
 		title.text = text;
 	}
 

@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using SlotBlitz = Slot;
 
 
 public class DeckBlitz : MonoBehaviour {
@@ -106,7 +107,8 @@ public class DeckBlitz : MonoBehaviour {
 		max_depth = _slot_3_cs.max_depth;
 	}
 
-	private void NextCard(Card selected_card, bool reset_series = true){
+	private void NextCard(Card selected_card){
+		bool reset_series = true;
 
 		pop_ups_controller_game.Audio_Source.PlayOneShot(pop_ups_controller_game.next_card_audio);
 

@@ -90,7 +90,7 @@ public class FerryFriendHelper : MonoBehaviour {
 
 			Destroy(gift);
 
-			LevelModel.Instance.level.i_b_strength = new int[]{_cards_qty};
+			LevelModel.Instance.level.i_b_strength[0] = _cards_qty;
 
 			deck.IBAddRemoveCards(gameObject.transform.localPosition + new Vector3(60f, -35f, 0f) * AppConfig.Instance.dialogsMulty, true);
 		}
