@@ -112,7 +112,7 @@ undo_move|10|1|Undo move|Takes back your last move.";
 			c["chests"] = string.Join(",", Enumerable.Range(1, AreaCount).Select(a => ChestStars(a) + "_" + ChestReward(a)));
 			c["invite_display"] = "4,14,24,34,44";
 			c["tutorials"] = "1_1,2_22,3_32,4_52,5_62,6_72,7_92";
-			c["friend_helper"] = string.Join(",", Enumerable.Range(0, 10).Select(i => (6 + 10 * i) + "_" + (i == 0 ? 100 : 50) + "_3_2"));
+			c["friend_helper"] = string.Join(",", Enumerable.Range(0, 10).Select(i => (6 + 10 * i) + "_" + (i == 0 ? 100 : 50) + "_8_2"));
 			return c;
 		}
 

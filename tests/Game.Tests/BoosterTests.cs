@@ -236,9 +236,10 @@ public class BoosterTests
 		TestGame.Click("Play");
 		TestGame.WaitFor(() => GameObject.Find("Level 6") != null && AppModel.Instance.user_type == "fb");
 		Deal(server.State.Facebook(ServerState.PlayerFbId), 6);
-		// the stand-in's threshold (3) is under the 5 the game adds to the deck's top index: one met on the next draw
-		AppConfig.Instance.FRIEND_HELPER[6].card_threshold = Deck()._selected_card_id + 4;
-		TestGame.Click("deck card(Clone)");
+		// level 6's helper comes for sure when three cards are left in the deck
+		for (int i = 0; i < 40 && GameObject.Find("friend helper(Clone)") == null; i++)
+			TestGame.Click("deck card(Clone)");
+		Assert.Equal(3, Deck().NumberOfRemainingCards());
 		int top = Deck()._selected_card_id;
 		TestGame.Click("friend helper(Clone)/Receive");
 		GameHost.Wait(2);

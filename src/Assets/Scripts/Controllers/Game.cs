@@ -1290,7 +1290,8 @@ public class Game : MonoBehaviour {
 			_level_time_cs.TaskTimeCompletedEv -= TaskTimeCompleted;
 
 
-            LevelSummary();
+            int summary = LevelSummary();
+			if (LevelModel.Instance.level.mode == "blitz") { LevelModel.Instance.score = summary; points.SetPoints(summary.ToString()); } // the perfect game bonus
 			bool succes = CheckRealization();
             if (ferry_friend_go != null) { NGUITools.Destroy(ferry_friend_go); }
 
