@@ -83,13 +83,14 @@ public static class GameHost
 			?? active.FirstOrDefault(go => PathOf(go) == name || go.name == name || PathOf(go).EndsWith("/" + name));
 	}
 
-	// NGUI's camera: press, release, click.
-	public static bool Click(string name)
+	// NGUI's camera: press, (hold for that much game time,) release, click.
+	public static bool Click(string name, float held = 0f)
 	{
 		GameObject go = Find(name);
 		if (go == null)
 			return false;
 		go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+		Engine.Run(held);
 		go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 		go.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
 		Engine.Settle();

@@ -45,6 +45,20 @@ public static partial class Scenes
 		return b;
 	}
 
+	// A permanent booster of the HUD: its padlock ("locked") and dollar ("buy") signs, its sprite and its unlock tip.
+	static GameObject PermanentBoosterButton(string name, GameObject parent, GameObject tip)
+	{
+		GameObject go = Button(name, parent);
+		PermanentBooster pb = go.AddComponent<PermanentBooster>();
+		pb.padlock = Obj("padlock", go, false);
+		pb.padlock.AddComponent<UILabel>().text = "locked";
+		pb.dollar = Obj("dollar", go, false);
+		pb.dollar.AddComponent<UILabel>().text = "buy";
+		pb.booster = Add<UISprite>("booster", go);
+		pb.tip_pf = tip;
+		return go;
+	}
+
 	static GameObject PreLevelPrefab(string name, bool tablet)
 	{
 		GameObject go = Panel<PreLevelPuzzle>(name);
@@ -122,6 +136,7 @@ public static partial class Scenes
 		hud.life_txt = Add<UILabel>("lives", hud_go).gameObject;
 		hud.life_label_txt = Add<UILabel>("lives label", hud_go).gameObject;
 		hud.life_time_txt = Add<UILabel>("lives timer", hud_go).gameObject;
+		hud.add_cash = Button("Add cash", hud_go);
 		hud.add_coins = Button("Add coins", hud_go);
 		hud.add_life = Button("Add lives", hud_go);
 		hud.sound_btn_go = Toggle("Sound", hud_go);
@@ -132,5 +147,9 @@ public static partial class Scenes
 		hud.story_btn_go = Button("Story", hud_go);
 		hud.fb_btn_go = Button("Facebook", hud_go);
 		LanguageSelectorButton(hud_go, pc);
+		GameObject tip = Engine.Prefab("tip");
+		tip.AddComponent<Tip>().label_go = Add<UILabel>("label", tip).gameObject;
+		foreach (string field in new[] { "undo_permanent", "deck_hint_permanent", "wizard_permanent", "dwarf_permanent", "highlight_matched_permanent", "elf_permanent", "unlock_slot_permanent", "goblin_permanent", "show_2_cards_permanent" })
+			typeof(HUD).GetField(field).SetValue(hud, PermanentBoosterButton(field, hud_go, tip));
 	}
 }

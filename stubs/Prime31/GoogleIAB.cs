@@ -49,7 +49,8 @@ public static class GoogleIABManager
 
 public static class GoogleIAB
 {
-	private static readonly string[] Prices = { "$0.99", "$1.99", "$4.99", "$9.99", "$19.99", "$49.99", "$99.99" };
+	// Products 1-5 coins and 6-10 cash (100 to 4000), 11-14 lives: a week, a day, an extra slot, a refill.
+	private static readonly string[] Prices = { "$0.99", "$1.99", "$4.99", "$9.99", "$19.99", "$0.99", "$1.99", "$4.99", "$9.99", "$19.99", "$9.99", "$2.99", "$1.99", "$0.99" };
 	private static bool _approve;
 	private static int _orders;
 

@@ -128,6 +128,29 @@ public class BoosterTests
 	}
 
 	[Fact]
+	public void PermanentBoostersOnTheMapAreLockedOrBoughtAndHelpInTheNextLevel()
+	{
+		User u = _user = MapTests.ToMap(10, x => x.Cash = 210);
+		TestGame.Click("deck_hint_permanent");
+		Assert.Contains("[HUD/deck_hint_permanent] locked | Unlocks at level 30", TestGame.Show());
+		Assert.Null(GameHost.Find("permanent booster(Clone)"));
+		TestGame.Click("wizard_permanent");
+		Assert.Contains("Permanent wizard", TestGame.Show());
+		TestGame.Click("play_btn");
+		GameHost.Wait(1);
+		Coins(10);
+		Assert.Equal(1, u.Items["boost_permanent_wizard"]);
+		Assert.Contains("[HUD/wizard_permanent] \n", TestGame.Show().Replace("\r", ""));
+		TestGame.Click("undo_permanent");
+		TestGame.Click("play_btn");
+		Assert.Contains("Get coins", TestGame.Show());
+		Coins(10);
+		TestGame.Click("buy coins(Clone)/Close");
+		Deal(u, 10);
+		Assert.Equal("free 1", Look("UI Root/HUD/wizard"));
+	}
+
+	[Fact]
 	public void OnDemandBoostersAreBoughtOrFreeWithTheirPermanentOne()
 	{
 		Play(23, u => u.Items["boost_permanent_wizard"] = 1);

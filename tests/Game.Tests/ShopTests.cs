@@ -60,8 +60,8 @@ public class ShopTests
 		Assert.Contains("slot 5] 4000 | $19.99", screen);
 		TestGame.Click("Close");
 		TestGame.Click("Add lives");
-		Assert.Contains("slot 2] Unlimited lives for a day | $19.99", TestGame.Show());
-		Assert.Contains("slot 4] Refill your lives | $99.99 | disabled", TestGame.Show());
+		Assert.Contains("slot 2] Unlimited lives for a day | $2.99", TestGame.Show());
+		Assert.Contains("slot 4] Refill your lives | $0.99 | disabled", TestGame.Show());
 	}
 
 	[Fact]
@@ -86,9 +86,9 @@ public class ShopTests
 	public void CashShopShowsTheConnectionProblemOnTheRefusedPurchase()
 	{
 		GameServer server = OnMap();
-		AppConfig.Instance.popupsController.ShowPanel(new ClickSenderEvent { panel_id = "cash" });
+		TestGame.Click("Add cash");
 		GameHost.Wait(1);
-		Assert.Contains("slot 2] 250 | $99.99", TestGame.Show());
+		Assert.Contains("slot 2] 250 | $1.99", TestGame.Show());
 		TestGame.Click("Buy");
 		Assert.Contains("connection problem(Clone)/Reload] Reload", TestGame.Show());
 		Assert.Contains("Buy now", TestGame.Show());
@@ -104,7 +104,7 @@ public class ShopTests
 		TestGame.Click("Level 3");
 		Assert.Contains("Get lives", TestGame.Show());
 		Assert.DoesNotContain("Tip: use boosters", TestGame.Show());
-		Assert.Contains("slot 4] Refill your lives | $99.99", TestGame.Show());
+		Assert.Contains("slot 4] Refill your lives | $0.99", TestGame.Show());
 		TestGame.Click("slot 4");
 		TestGame.Click("Buy");
 		GameHost.Wait(1);

@@ -83,18 +83,40 @@ public class HUD : MonoBehaviour {
 		_life_label_txt = life_label_txt.GetComponent<UILabel>();
 
 		// set sender references
+		_add_cash_btn = add_cash.GetComponent<ClickSender>();
 		_add_coins_btn = add_coins.GetComponent<ClickSender>();
 		_add_life_btn = add_life.GetComponent<ClickSender>();
 
 		// set event type and reference for open panel click sender
+		_add_cash_btn.click_sender_event = new ClickSenderEvent();
+		_add_cash_btn.click_sender_event.panel_id = "cash";
 		_add_coins_btn.click_sender_event = new ClickSenderEvent();
 		_add_coins_btn.click_sender_event.panel_id = "coins";
 		_add_life_btn.click_sender_event = new ClickSenderEvent();
 		_add_life_btn.click_sender_event.panel_id = "life";
 
 		// set delegate for clicks
+		_add_cash_btn.MouseClick += ShowPanel;
 		_add_coins_btn.MouseClick += ShowPanel;
 		_add_life_btn.MouseClick += ShowPanel;
+
+		// permanent boosters: the item as the click's id, a tip or the booster's panel
+		_permanent_boosters = new Dictionary<string, GameObject>();
+		_permanent_boosters.Add(AppConfig.BOOST_UNDO, undo_permanent);
+		_permanent_boosters.Add(AppConfig.BOOST_HIGHLIGHT_DECK, deck_hint_permanent);
+		_permanent_boosters.Add(AppConfig.BOOST_PERMANENT_WIZARD, wizard_permanent);
+		_permanent_boosters.Add(AppConfig.BOOST_PERMANENT_DWARF, dwarf_permanent);
+		_permanent_boosters.Add(AppConfig.BOOST_HIGHLIGHT_MATCHED, highlight_matched_permanent);
+		_permanent_boosters.Add(AppConfig.BOOST_PERMANENT_ELF, elf_permanent);
+		_permanent_boosters.Add(AppConfig.BOOST_OPEN_BOOST_SLOT, unlock_slot_permanent);
+		_permanent_boosters.Add(AppConfig.BOOST_PERMANENT_GOBLIN, goblin_permanent);
+		_permanent_boosters.Add(AppConfig.BOOST_SEE_DECK_CARDS, show_2_cards_permanent);
+		foreach(KeyValuePair<string, GameObject> _p in _permanent_boosters) {
+			ClickSender _p_btn = _p.Value.GetComponent<ClickSender>();
+			_p_btn.click_sender_event.id = _p.Key;
+			_p_btn.click_sender_event.panel_id = "permanent_booster";
+			_p_btn.MouseClick += ShowPanel;
+		}
 
 		ClickSender _c_btn_s = sound_btn_go.GetComponent<ClickSender>();
 		_c_btn_s.MouseClick += SoundToggle;
@@ -458,7 +480,20 @@ public class HUD : MonoBehaviour {
 		
 	}
 
-	private void UpdateMe () {}
+	private void UpdateMe () {
+		// permanent boosters: locked below the item's level, owned once bought, else to buy
+		foreach(KeyValuePair<string, GameObject> _p in _permanent_boosters) {
+			ItemVO _item = AppModel.Instance.items_library[_p.Key];
+			PermanentBooster _booster = _p.Value.GetComponent<PermanentBooster>();
+			if(_item.level > PlayerModel.Instance.player.max_level) {
+				_booster.LockMode(_item.level);
+			} else if(_item.quantity > 0) {
+				_booster.OwnMode();
+			} else {
+				_booster.BuyMode();
+			}
+		}
+	}
 
 	// Level Data Updates
 	private void AppDataUpdate ( GameEventArgs gea ) { UpdateMe(); }

@@ -23,5 +23,7 @@ public class BuyLifeSlot : MonoBehaviour
 		info_txt.color = price_txt.color = b ? Color.gray : Color.white;
 		ClickSender cs = GetComponent<ClickSender>();
 		if (cs != null) cs.is_locked = b;
+		UICheckbox cb = GetComponent<UICheckbox>();
+		if (cb != null) cb.enabled = !b;
 	}
 }
