@@ -27,6 +27,7 @@ public class AppConfig : MonoBehaviour {
 	public string PRODUCT_ID = "com.cardgame.package.";
 	public string app_version = "_1_0";
 	public static string livesXpromoUrl;
+	public string OG_SERVICE_URL;
 
 	public string INIT_SERVICE = "InitService";
 	public string GAME_METHOD = "game";
@@ -181,6 +182,8 @@ public class AppConfig : MonoBehaviour {
 		server = server.TrimEnd('/');
 		REST_API_BASE_URL = server + "/api";
 		GATEWAY_URL = server + "/gateway.php";
+		string og = Environment.GetEnvironmentVariable("GAME_OG_URL");
+		OG_SERVICE_URL = string.IsNullOrEmpty(og) ? server + "/og" : og.TrimEnd('/');
 		if (string.IsNullOrEmpty(livesXpromoUrl)) {
 			livesXpromoUrl = server + "/xpromo/";
 		}

@@ -130,7 +130,12 @@ namespace GameServerStandIn
 				return Gateway(input, ref status);
 			}
 			if (first == "stats") return Stats(Form(req, input), ref status);
-			if (first == "og") return Text("ok"); // Facebook story posts: accepted and dropped
+			if (first == "og") { // Facebook story posts: logged
+				string story = seg.Last() + " " + string.Join(" ", Form(req, input).Select(kv => kv.Key + "=" + kv.Value));
+				State.Stories.Add(story);
+				Console.WriteLine("[og] " + story);
+				return Text("ok");
+			}
 			if (first == "resources" && seg.Length == 4) return Resource(seg[1], seg[3], ref status, ref type);
 			if (first == "avatar" && seg.Length == 2 && seg[1].EndsWith(".png")) {
 				type = "image/png";

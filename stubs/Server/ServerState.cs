@@ -76,6 +76,7 @@ namespace GameServerStandIn
 		public readonly HashSet<string> Orders = new HashSet<string>();
 		public readonly Dictionary<string, int> StatsByType = new Dictionary<string, int>();
 		public readonly List<string> Stats = new List<string>(); // the last events received (JSON), then dropped
+		public readonly List<string> Stories = new List<string>(); // the Facebook story posts received: action and fields
 		public int NewPlayerMaxLevel = 1;
 		int _nextMobi = 500001;
 

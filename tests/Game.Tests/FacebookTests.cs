@@ -155,22 +155,24 @@ public class FacebookTests
 	}
 
 	[Fact]
-	public void PassingAFriendOffersToShareIt()
+	public void PassingAFriendOffersToShareItAndTheStoriesReachTheServer()
 	{
-		FacebookPlayer(4);
+		GameServer server = FacebookPlayer(4);
 		TestGame.Click("Level 4");
 		TestGame.Click("pre-level(Clone)/Play");
 		TestGame.WaitFor(() => GameObject.Find("Game") != null);
 		// as after the win that opened level 4: the player's max level passes Ben's 3
-		LevelModel.Instance.has_advanced_level = true;
+		LevelModel.Instance.won = LevelModel.Instance.has_advanced_level = true;
 		GameObject.Find("Pop ups panel").GetComponent<PopUpsControllerGame>().ShowPanel("result");
 		GameHost.Wait(1);
-		TestGame.Click(GameHost.PathOf(Find<Result>().close_btn));
+		TestGame.Click(GameHost.PathOf(Find<Result>().play_btn));
 		GameHost.Wait(1);
+		Assert.Contains("publish_actions", FacebookAndroid.getSessionPermissions());
 		Assert.Contains("You passed Ben!", TestGame.Show());
 		TestGame.Click(GameHost.PathOf(Find<FriendPassedDialog>().shareButton.gameObject));
-		Assert.Contains("publish_actions", FacebookAndroid.getSessionPermissions());
 		TestGame.WaitFor(() => GameObject.Find("Map panel") != null);
+		Assert.Contains(server.State.Stories, s => s.StartsWith("complete_level ") && s.Contains(" level_id=4 "));
+		Assert.Contains(server.State.Stories, s => s.StartsWith("surpass_profile ") && s.EndsWith(" user_id=100003 level_id=3"));
 	}
 
 	[Fact]

@@ -413,7 +413,7 @@ public class FacebookController : Prime31.MonoBehaviourGUI
 		form.AddField("token", GetAccessToken());
 		form.AddField("zone_id", zoneId);
 		
-		string og_url = "https://og-service.example/service_og_post.php/unlock_zone";
+		string og_url = AppConfig.Instance.OG_SERVICE_URL + "/service_og_post.php/unlock_zone";
 		pendingPosts.Add(new FBPostRequest(og_url, form));
 		
 		ProcessPendingRequests();
@@ -435,7 +435,7 @@ public class FacebookController : Prime31.MonoBehaviourGUI
 		form.AddField("user_id", userId);
 		form.AddField("level_id", levelId);
 		
-		string og_url = "https://og-service.example/service_og_post.php/surpass_profile";
+		string og_url = AppConfig.Instance.OG_SERVICE_URL + "/service_og_post.php/surpass_profile";
 		pendingPosts.Add(new FBPostRequest(og_url, form));
 		
 		ProcessPendingRequests();
@@ -456,7 +456,7 @@ public class FacebookController : Prime31.MonoBehaviourGUI
 		form.AddField("user_id", _userId);
 		form.AddField("score", score);
 		
-		string og_url = "https://og-service.example/service_og_post.php/post_highscore";
+		string og_url = AppConfig.Instance.OG_SERVICE_URL + "/service_og_post.php/post_highscore";
 		pendingPosts.Add(new FBPostRequest(og_url, form));
 		
 		ProcessPendingRequests();
@@ -474,7 +474,7 @@ public class FacebookController : Prime31.MonoBehaviourGUI
 		form.AddField("score", score);
 		form.AddField("stars", stars);
 		
-		string og_url = "https://og-service.example/service_og_post.php/complete_level";
+		string og_url = AppConfig.Instance.OG_SERVICE_URL + "/service_og_post.php/complete_level";
 		pendingPosts.Add(new FBPostRequest(og_url, form));
 
 		ProcessPendingRequests();
