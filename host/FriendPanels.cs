@@ -126,6 +126,7 @@ public static partial class Scenes
 	{
 		LevelPlaceholderAvatar a = avatar.AddComponent<LevelPlaceholderAvatar>();
 		a.collider = avatar.AddComponent<BoxCollider>();
+		a.collider.enabled = false; // on for a friend only, by the avatar itself
 		a.gift = Add<UISprite>("gift", avatar, false);
 		Marked(avatar, a.gift, null, "send a life");
 	}
