@@ -79,8 +79,7 @@ public static class GameHost
 	{
 		List<GameObject> active = Active().ToList();
 		return active.FirstOrDefault(go => PathOf(go) == name && Clickable(go))
-			?? active.FirstOrDefault(go => (go.name == name || PathOf(go).EndsWith("/" + name)) && Clickable(go))
-			?? active.FirstOrDefault(go => PathOf(go) == name || go.name == name || PathOf(go).EndsWith("/" + name));
+			?? active.FirstOrDefault(go => (go.name == name || PathOf(go).EndsWith("/" + name)) && Clickable(go));
 	}
 
 	// NGUI's camera: press, (hold for that much game time,) release, click.

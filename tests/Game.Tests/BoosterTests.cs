@@ -35,7 +35,7 @@ public class BoosterTests
 	static Deck Deck() { return (Deck)UnityEngine.Object.FindObjectOfType(typeof(Deck)); }
 	static Card[] Table() { return ((TableCardsContainer)UnityEngine.Object.FindObjectOfType(typeof(TableCardsContainer))).Cards(); }
 	static Card[] Marked(string mark) { return Table().Where(c => !c.killed && c.value_lbl.text.Split(' ').Contains(mark)).ToArray(); }
-	static string Look(string name) { return GameHost.Find(name + "/look").GetComponent<UILabel>().text; }
+	static string Look(string name) { return GameObject.Find(name + "/look").GetComponent<UILabel>().text; }
 	static void Coins(int cash) { Assert.Equal(cash, PlayerModel.Instance.player.cash); Assert.Equal(cash, _user.Cash); }
 
 	// A move as a player: a table card one rank from the open card, else the deck.
@@ -133,7 +133,7 @@ public class BoosterTests
 		User u = _user = MapTests.ToMap(10, x => x.Cash = 210);
 		TestGame.Click("deck_hint_permanent");
 		Assert.Contains("[HUD/deck_hint_permanent] locked | Unlocks at level 30", TestGame.Show());
-		Assert.Null(GameHost.Find("permanent booster(Clone)"));
+		Assert.Null(GameObject.Find("permanent booster(Clone)"));
 		TestGame.Click("wizard_permanent");
 		Assert.Contains("Permanent wizard", TestGame.Show());
 		TestGame.Click("play_btn");
@@ -200,13 +200,13 @@ public class BoosterTests
 	public void AnIncidentalBoosterLeftTooLongTakesDeckCards()
 	{
 		Play(36);
-		for (int i = 0; i < 40 && GameHost.Find("bonus(Clone)") == null; i++)
+		for (int i = 0; i < 40 && GameObject.Find("bonus(Clone)") == null; i++)
 			Move();
-		Assert.NotNull(GameHost.Find("bonus(Clone)"));
+		Assert.NotNull(GameObject.Find("bonus(Clone)"));
 		int deck = Deck()._selected_card_id;
 		GameHost.Wait(12);
 		Assert.Equal(deck - 2, Deck()._selected_card_id);
-		Assert.Null(GameHost.Find("bonus(Clone)"));
+		Assert.Null(GameObject.Find("bonus(Clone)"));
 	}
 
 	[Fact]
@@ -225,7 +225,7 @@ public class BoosterTests
 			TestGame.Click("deck card(Clone)");
 		TestGame.Click("Buy cards");
 		TestGame.Click("end booster(Clone)/End level");
-		TestGame.WaitFor(() => GameHost.Find("result(Clone)") != null || GameHost.Find("result mobile(Clone)") != null);
+		TestGame.WaitFor(() => GameObject.Find("result(Clone)") != null || GameObject.Find("result mobile(Clone)") != null);
 		Assert.False(LevelModel.Instance.won);
 	}
 

@@ -31,8 +31,8 @@ public class LevelTests
 	}
 
 	static int DeckLeft() { return int.Parse("0" + Regex.Match(TestGame.Show(), @"^\s*deck (\d+)$", RegexOptions.Multiline).Groups[1].Value); }
-	static Card CardAt(string path) { return GameHost.Find(path).GetComponent<Card>(); }
-	static int Streak() { return GameHost.Find("Game/streak").GetComponent<SeriesCounter>().streak; }
+	static Card CardAt(string path) { return (GameHost.Find(path) ?? GameObject.Find(path)).GetComponent<Card>(); }
+	static int Streak() { return GameObject.Find("Game/streak").GetComponent<SeriesCounter>().streak; }
 	static bool Has(string name) { return GameHost.Find(name) != null && GameHost.Clickable(GameHost.Find(name)); }
 
 	// Steps until the condition holds (at most max steps).
@@ -118,7 +118,7 @@ public class LevelTests
 			TestGame.Click("deck card(Clone)");
 		string open = Open(), wrong = Faces().First(f => f.Value != "" && !Adjacent(f.Value, open)).Key;
 		TestGame.Click(wrong);
-		Assert.NotNull(GameHost.Find(wrong).GetComponent<iTween>());
+		Assert.NotNull(GameObject.Find(wrong).GetComponent<iTween>());
 		Assert.Equal(open, Open());
 		Assert.Equal(0, LevelModel.Instance.score);
 		Assert.True(Faces().ContainsKey(wrong));
@@ -176,7 +176,7 @@ public class LevelTests
 		Deal();
 		TestGame.Click("Game/Deck/jokers/joker");
 		Assert.Equal("JO", Open());
-		Assert.True(GameHost.Find("Game/Deck").GetComponent<Deck>().joker_used);
+		Assert.True(GameObject.Find("Game/Deck").GetComponent<Deck>().joker_used);
 		Assert.False(Has("Game/Deck/jokers/joker"));
 		KeyValuePair<string, string> card = Faces().First(f => f.Value != "");
 		TestGame.Click(card.Key);

@@ -34,8 +34,8 @@ public class MapTests
 		Assert.Contains("[Map panel/levelsContainer/Level 2] ** | 2", screen);
 		Assert.Contains("[Map panel/levelsContainer/Level 3] current | 3", screen);
 		Assert.DoesNotContain("Level 4", screen);
-		Assert.Equal("500", GameHost.Find("HUD/coins").GetComponent<UILabel>().text);
-		Assert.Equal("5", GameHost.Find("HUD/lives").GetComponent<UILabel>().text);
+		Assert.Equal("500", GameObject.Find("HUD/coins").GetComponent<UILabel>().text);
+		Assert.Equal("5", GameObject.Find("HUD/lives").GetComponent<UILabel>().text);
 		Assert.Contains("Full", screen);
 	}
 
@@ -43,10 +43,10 @@ public class MapTests
 	public void SoundToggleIsKeptInPreferences()
 	{
 		ToMap(3);
-		Assert.Null(GameHost.Find("HUD/Sound/cross"));
+		Assert.Null(GameObject.Find("HUD/Sound/cross"));
 		TestGame.Click("Sound");
 		Assert.False(AppModel.Instance.Sound);
-		Assert.NotNull(GameHost.Find("HUD/Sound/cross"));
+		Assert.NotNull(GameObject.Find("HUD/Sound/cross"));
 		Assert.Equal("off", PlayerPrefs.GetString("s_t_sound" + AppConfig.Instance.app_version));
 
 		Engine.Reset();
@@ -71,7 +71,7 @@ public class MapTests
 	public void WithNoLivesTappingALevelOffersLives()
 	{
 		ToMap(3, u => u.SetLives(0, TestGame.Server.Now));
-		Assert.Equal("0", GameHost.Find("HUD/lives").GetComponent<UILabel>().text);
+		Assert.Equal("0", GameObject.Find("HUD/lives").GetComponent<UILabel>().text);
 		TestGame.Click("Level 3");
 		GameHost.Wait(1);
 		string screen = TestGame.Show();
@@ -89,11 +89,11 @@ public class MapTests
 		TestGame.Click("booster_1");
 		TestGame.Click("booster_2");
 		Assert.Equal(420, PlayerModel.Instance.player.cash);
-		Assert.Equal("420", GameHost.Find("HUD/coins").GetComponent<UILabel>().text);
-		Assert.NotNull(GameHost.Find("booster_1/selected"));
+		Assert.Equal("420", GameObject.Find("HUD/coins").GetComponent<UILabel>().text);
+		Assert.NotNull(GameObject.Find("booster_1/selected"));
 		TestGame.Click("booster_2");
 		Assert.Equal(460, PlayerModel.Instance.player.cash);
-		Assert.Null(GameHost.Find("booster_2/selected"));
+		Assert.Null(GameObject.Find("booster_2/selected"));
 		Assert.Equal(500, u.Cash);
 
 		string chosen = Item(GameHost.Find("booster_1"));
@@ -116,7 +116,7 @@ public class MapTests
 		TestGame.Click("booster_1");
 		GameHost.Wait(1);
 		Assert.Contains("Get coins", TestGame.Show());
-		Assert.Null(GameHost.Find("booster_1/selected"));
+		Assert.Null(GameObject.Find("booster_1/selected"));
 		Assert.Equal(30, PlayerModel.Instance.player.cash);
 	}
 
@@ -124,13 +124,13 @@ public class MapTests
 	public void LivesAreRefreshedFromTheServerWhenTheRefillTimeRunsOut()
 	{
 		User u = ToMap(3, x => x.SetLives(3, TestGame.Server.Now));
-		Assert.Equal("3", GameHost.Find("HUD/lives").GetComponent<UILabel>().text);
+		Assert.Equal("3", GameObject.Find("HUD/lives").GetComponent<UILabel>().text);
 		Assert.Contains("Next life in", TestGame.Show());
 		u.SetLives(5, TestGame.Server.Now);
 		ChronoModel.Instance.life_refill_time = ChronoModel.Instance.current_time + 1;
 		TestGame.WaitFor(() => PlayerModel.Instance.player.lives == 5, 5);
 		GameHost.Wait(0.5f);
-		Assert.Equal("5", GameHost.Find("HUD/lives").GetComponent<UILabel>().text);
+		Assert.Equal("5", GameObject.Find("HUD/lives").GetComponent<UILabel>().text);
 		Assert.Contains("Full", TestGame.Show());
 	}
 

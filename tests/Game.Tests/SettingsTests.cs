@@ -58,7 +58,7 @@ public class SettingsTests
 		OpenSettings();
 		TestGame.Click("More games");
 		GameHost.Wait(1);
-		Assert.Null(GameHost.Find("settings(Clone)"));
+		Assert.Null(GameObject.Find("settings(Clone)"));
 		Assert.Contains("[Pop ups panel/cross promo(Clone)/Play]", TestGame.Show());
 		Assert.Contains("Try Another Game!", TestGame.Show());
 		TestGame.Click("cross promo(Clone)/Close");
@@ -88,7 +88,7 @@ public class SettingsTests
 		MapTests.ToMap(3);
 		TestGame.Server.Stop();
 		ChronoModel.Instance.life_refill_time = ChronoModel.Instance.current_time + 0.5; // a lives refresh that fails
-		TestGame.WaitFor(() => GameHost.Find("connection problem(Clone)") != null, 5);
+		TestGame.WaitFor(() => GameObject.Find("connection problem(Clone)") != null, 5);
 		Assert.Contains("Please check your internet connection", TestGame.Show());
 		TestGame.Click("connection problem(Clone)/Close");
 		Assert.DoesNotContain("Please check your internet connection", TestGame.Show());

@@ -74,14 +74,14 @@ public class TutorialTests
 		TestGame.Click("tutorial(Clone)/Play");
 		GameHost.Wait(1);
 		TestGame.Click("task panel(Clone)/Play");
-		TestGame.WaitFor(() => GameHost.Find("tutorialPanel/tutorialCircle") != null);
+		TestGame.WaitFor(() => GameObject.Find("tutorialPanel/tutorialCircle") != null);
 		Assert.Contains("Clear the sand", TestGame.Show());
 		Assert.True(TableCardsWith("sand") > 0);
 		int quantity = AppModel.Instance.items_library[AppConfig.BOOST_CURE_ALL_SAND].quantity;
 
 		TestGame.Click("tutorialPanel/tutorialCircle");
 		TestGame.WaitFor(() => TableCardsWith("sand") == 0, 5);
-		Assert.Null(GameHost.Find("tutorialPanel"));
+		Assert.Null(GameObject.Find("tutorialPanel"));
 		Assert.False(LevelModel.Instance.is_paused);
 		Assert.Equal(quantity, AppModel.Instance.items_library[AppConfig.BOOST_CURE_ALL_SAND].quantity);
 		Assert.Equal(500, PlayerModel.Instance.player.cash);
@@ -95,10 +95,10 @@ public class TutorialTests
 	{
 		User u = MapTests.ToMap(7);
 		TestGame.Click("Level 7");
-		TestGame.WaitFor(() => GameHost.Find("tutorialPanel/tutorialCircle") != null);
+		TestGame.WaitFor(() => GameObject.Find("tutorialPanel/tutorialCircle") != null);
 		Assert.Contains("Strike cards", TestGame.Show());
 		TestGame.Click("tutorialPanel/tutorialCircle");
-		TestGame.WaitFor(() => GameHost.Find("tutorialPanel/tutorial1Boxes") != null);
+		TestGame.WaitFor(() => GameObject.Find("tutorialPanel/tutorial1Boxes") != null);
 		Assert.Contains("[Pop ups panel/pre-level(Clone)/booster_1] 40 | selected", TestGame.Show());
 		Assert.Equal(500, PlayerModel.Instance.player.cash);
 
