@@ -1,5 +1,5 @@
 // The map's settings and other small panels: the settings dialog with its language flags and menu buttons, the older
-// language selector, rate us, simple message, cross promo, permissions; the rest of each panel is left to blank placeholders.
+// language selector, rate us, simple message, cross promo; the rest of each panel is left to blank placeholders.
 using UnityEngine;
 
 public static partial class Scenes
@@ -97,16 +97,6 @@ public static partial class Scenes
 		GameObject image = Button("Game", go);
 		panel.imageButton = image.GetComponent<ClickSender>();
 		panel.gameView = image.AddComponent<ExternalImage>();
-		return go;
-	}
-
-	// PermissionsPanel: no controller shows it (opened by SendMessage("Show") on an instance).
-	public static GameObject PermissionsPrefab()
-	{
-		GameObject go = Engine.Prefab("permissions");
-		PermissionsPanel panel = go.AddComponent<PermissionsPanel>();
-		panel.acceptButton = Button("Accept", go).GetComponent<ClickSender>();
-		panel.closeButton = Button("Close", go).GetComponent<ClickSender>();
 		return go;
 	}
 }

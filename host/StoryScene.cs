@@ -63,16 +63,4 @@ public static partial class Scenes
 		look.story = story;
 		look.look = Add<UILabel>("look", root);
 	}
-
-	// The older single-picture story (Story.cs), for a scene table that wants it instead of StoryPanel.
-	public static void BuildStorySingle()
-	{
-		Story story = Add<Story>("Story");
-		GameObject root = story.gameObject;
-		story.storyImage = Picture("story", root);
-		story.label_1_go = Add<UILabel>("caption", root).gameObject;
-		story.close_btn_go = Arrow("Close", root);
-		story.arrow_left_btn_go = Arrow("Left", root);
-		story.arrow_right_btn_go = Arrow("Right", root);
-	}
 }

@@ -14,7 +14,6 @@ namespace Prime31
 	public class P31Error
 	{
 		public string message;
-		public string domain;
 		public int code;
 
 		public P31Error(string message) { this.message = message; }
@@ -28,7 +27,6 @@ namespace Prime31
 		public string id;
 		public string name;
 		public string first_name;
-		public string last_name;
 		public string email;
 	}
 

@@ -11,7 +11,6 @@ public class GooglePurchase
 	public string productId;
 	public string developerPayload;
 	public string type = "inapp";
-	public long purchaseTime;
 	public int purchaseState;
 	public string purchaseToken;
 	public string signature;
@@ -25,7 +24,6 @@ public class GoogleSkuInfo
 	public string type = "inapp";
 	public string description;
 	public string productId;
-	public string priceCurrencyCode = "USD";
 }
 
 public static class GoogleIABManager
@@ -34,11 +32,9 @@ public static class GoogleIABManager
 	public static event Action<string> billingNotSupportedEvent;
 	public static event Action<List<GooglePurchase>, List<GoogleSkuInfo>> queryInventorySucceededEvent;
 	public static event Action<string> queryInventoryFailedEvent;
-	public static event Action<string> purchaseCompleteAwaitingVerificationEvent;
 	public static event Action<GooglePurchase> purchaseSucceededEvent;
 	public static event Action<string, int> purchaseFailedEvent;
 	public static event Action<GooglePurchase> consumePurchaseSucceededEvent;
-	public static event Action<string> consumePurchaseFailedEvent;
 
 	internal static void BillingSupported() { if (billingSupportedEvent != null) billingSupportedEvent(); }
 	internal static void InventoryQueried(List<GooglePurchase> p, List<GoogleSkuInfo> s) { if (queryInventorySucceededEvent != null) queryInventorySucceededEvent(p, s); }

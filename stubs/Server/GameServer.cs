@@ -149,7 +149,6 @@ namespace GameServerStandIn
 					return Text(GameData.Json(new[] { "card_safari_two", "mahjong_safari" }.Select(g => new Dictionary<string, string> {
 						{ "game_id", g }, { "name", g.Replace('_', ' ') }, { "url", Url + "/xpromo/open/" + g }, { "image", Url + "/avatar/" + g + ".png" } })));
 				}
-				if (what == "open") return Text("ok");
 			}
 			if (first == "api") {
 				if (seg.Length == 1) return Text("ok");

@@ -40,7 +40,6 @@ namespace SimpleJSON
 			set { Value = value ? "true" : "false"; }
 		}
 		public JSONArray AsArray { get { return this as JSONArray; } }
-		public JSONClass AsObject { get { return this as JSONClass; } }
 
 		public static implicit operator JSONNode(string s) { return new JSONData(s); }
 		public static implicit operator string(JSONNode d) { return (d == null) ? null : d.Value; }

@@ -30,7 +30,6 @@ namespace UnityEngine
 
 		// Enabling or disabling a MonoBehaviour calls its OnEnable / OnDisable when its object is active.
 		public bool enabled { get { return _enabled; } set { if (_enabled == value) return; _enabled = value; if (!(go is null)) Engine.Sync(go); } }
-		public bool isActiveAndEnabled { get { return _enabled && !(go is null) && go.activeInHierarchy; } }
 	}
 
 	public class MonoBehaviour : Behaviour
@@ -41,14 +40,10 @@ namespace UnityEngine
 		internal override void Bind(GameObject g) { base.Bind(g); awoken = started = live = false; }
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.Start(this, routine); }
-		public void StopAllCoroutines() { Engine.Stop(this); }
 
 		// Calls the named method after that much game time.
 		public void Invoke(string methodName, float time) { Engine.invokes.Add((this, methodName, Engine.now + time)); }
 		public void CancelInvoke() { Engine.invokes.RemoveAll(i => ReferenceEquals(i.b, this)); }
 		public void CancelInvoke(string methodName) { Engine.invokes.RemoveAll(i => ReferenceEquals(i.b, this) && i.m == methodName); }
-		public bool IsInvoking(string methodName) { return Engine.invokes.Exists(i => ReferenceEquals(i.b, this) && i.m == methodName); }
-
-		public static void print(object message) { Debug.Log(message); }
 	}
 }

@@ -22,7 +22,7 @@ namespace UnityEngine
 		internal static List<(MonoBehaviour b, string m, double t)> invokes = new List<(MonoBehaviour, string, double)>();
 		internal static List<(Object o, double t)> doomed = new List<(Object, double)>();
 		internal static int hold, frame;
-		internal static double now, loadTime;
+		internal static double now;
 		internal static string pendingLoad, scene;
 
 		public static void RegisterScene(string name, Action build) { scenes[name] = build; }
@@ -37,7 +37,7 @@ namespace UnityEngine
 		{
 			foreach (GameObject g in all) { g.destroyed = true; foreach (Component c in g.comps) c.destroyed = true; }
 			all.Clear(); running.Clear(); invokes.Clear(); doomed.Clear();
-			collect = null; hold = frame = 0; now = loadTime = 0; pendingLoad = scene = null;
+			collect = null; hold = frame = 0; now = 0; pendingLoad = scene = null;
 			Time.time = Time.deltaTime = 0; Time.frameCount = 0;
 		}
 
@@ -49,7 +49,7 @@ namespace UnityEngine
 			if (!scenes.TryGetValue(name, out build)) { Debug.LogError("Level '" + name + "' is not in the scene table"); return; }
 			foreach (GameObject g in all.ToArray()) if (g.InScene && g.transform.up is null && !g.ddol) Kill(g);
 			all.RemoveAll(g => !g.InScene);
-			scene = name; loadTime = now;
+			scene = name;
 			List<GameObject> prev = collect;
 			collect = new List<GameObject>();
 			hold++;

@@ -20,7 +20,6 @@ namespace UnityEngine
 		public static bool operator !=(Object a, Object b) { return !(a == b); }
 		public static implicit operator bool(Object o) { return !(o is null) && !o.destroyed; }
 
-		public int GetInstanceID() { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this); }
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
 		internal Object CloneRaw() { Object o = (Object)MemberwiseClone(); o.destroyed = false; return o; }
@@ -44,7 +43,6 @@ namespace UnityEngine
 			if (o is Component c) return Engine.Clone(c.go).comps[c.go.comps.IndexOf(c)];
 			return o.CloneRaw();
 		}
-		public static T Instantiate<T>(T o) where T : Object { return (T)Instantiate((Object)o); }
 		public static Object Instantiate(Object o, Vector3 position, Quaternion rotation)
 		{
 			Object r = Instantiate(o);

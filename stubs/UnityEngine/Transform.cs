@@ -15,7 +15,6 @@ namespace UnityEngine
 		internal Transform() {}
 
 		public Vector3 eulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value.x, value.y, value.z); } }
-		public Vector3 localEulerAngles { get { return eulerAngles; } set { eulerAngles = value; } }
 		// World position, parents' scale and rotation left out.
 		public Vector3 position
 		{
