@@ -45,10 +45,10 @@ public class LevelTests
 	}
 
 	// A new guest goes straight to level 1 (a seeded deal).
-	static GameServer LevelOne()
+	static GameServer LevelOne(int seed = 1)
 	{
 		GameServer server = TestGame.Fresh();
-		UnityEngine.Random.InitState(1);
+		UnityEngine.Random.InitState(seed);
 		GameHost.Start();
 		TestGame.Click("Guest");
 		GameHost.Wait(1);
@@ -228,6 +228,41 @@ public class LevelTests
 		TestGame.Click("result mobile(Clone)/Continue");
 		TestGame.WaitFor(() => GameHost.Find("Level 2") != null);
 		Assert.Contains("[Map panel/levelsContainer/Level 2] current | 2", TestGame.Show());
+	}
+
+	// The score label's values, each change once, as the player saw them frame by frame.
+	class Shown : MonoBehaviour
+	{
+		public List<int> scores = new List<int>();
+
+		void Update()
+		{
+			int s = int.Parse(GetComponent<PointsIngame>().number.text);
+			if (scores.Count == 0 || scores[scores.Count - 1] != s) scores.Add(s);
+		}
+	}
+
+	[Fact]
+	public void TheResultAndTheSavedScoreAddTheJokerLeftAndTheLongestStreakToTheShownScore()
+	{
+		GameServer server = LevelOne(8); // the table is cleared after the deck ran out, the joker kept
+		Deal();
+		Deck deck = GameHost.Find("Game/Deck").GetComponent<Deck>();
+		Shown shown = GameHost.Find("Game/points").AddComponent<Shown>();
+		int left = 0, jokers = 0;
+		Until(() => LevelModel.Instance.is_paused, () => {
+			left = DeckLeft();
+			jokers = deck.AvailableJokers();
+			Move();
+		});
+		Assert.Equal(0, left + LevelModel.Instance.table_remaining_cards);
+		Assert.Equal(1, jokers);
+		TestGame.WaitFor(() => Has("result mobile(Clone)/Continue"));
+		GameHost.Wait(2);
+		// the last score shown before the end, the joker's 50 and 20 a card of the longest streak
+		int expected = shown.scores[shown.scores.Count - 2] + 50 + LevelModel.Instance.max_streak * 20;
+		Assert.Contains("score " + expected, TestGame.Show().Replace(",", ""));
+		Assert.Equal(expected, server.State.Find("mobi", PlayerModel.Instance.mobi_id).Scores[0]);
 	}
 
 	[Fact]

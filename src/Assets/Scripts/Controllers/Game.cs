@@ -1412,7 +1412,7 @@ public class Game : MonoBehaviour {
 			result += AppConfig.Instance.PERFECT_GAME_BONUS;
 		}else if (LevelModel.Instance.level.mode == "puzzle") {
 			result += _table_with_cards_cs.RemainingCards() * AppConfig.Instance.POINTS_UNIT;
-			result += _deck_cs.NumberOfRemainingCards() * AppConfig.Instance.POINTS_UNIT;
+			result += (_deck_cs._selected_card_id + 1) * AppConfig.Instance.POINTS_UNIT;
 			result += _deck_cs.AvailableJokers() * AppConfig.Instance.JOKER_BONUS;
 			result += _series_counter_cs.max_streak * AppConfig.Instance.LONGEST_STREAK_CARD_BONUS;
 		}
@@ -1426,7 +1426,7 @@ public class Game : MonoBehaviour {
 			result += AppConfig.Instance.PERFECT_GAME_BONUS;
 		}else if (LevelModel.Instance.level.mode == "puzzle") {
 			result += _table_with_cards_cs.RemainingCards() * AppConfig.Instance.POINTS_UNIT;
-			result += _deck_cs.NumberOfRemainingCards() * AppConfig.Instance.POINTS_UNIT;
+			result += (_deck_cs._selected_card_id + 1) * AppConfig.Instance.POINTS_UNIT;
 			result += _deck_cs.AvailableJokers() * AppConfig.Instance.JOKER_BONUS;
 			result += _series_counter_cs.max_streak * AppConfig.Instance.LONGEST_STREAK_CARD_BONUS;
 		}
@@ -1751,6 +1751,7 @@ public class Game : MonoBehaviour {
 		_deck_cs.TurnHighlight(false);
 		RemoveAllTutorialViews();
 		int currentScore = LevelModel.Instance.score;
+		LevelModel.Instance.score = ReturnScore();
 
 		_deck_cs.TurnHighlight(false);
    		NGUITools.SetActive(undo_btn_go, false);
@@ -1806,7 +1807,6 @@ public class Game : MonoBehaviour {
 			}
 		}
 
-		LevelModel.Instance.score = ReturnScore();
 		points.SetPoints(LevelModel.Instance.score.ToString());
 		FinPanel(true);
 		yield break;
