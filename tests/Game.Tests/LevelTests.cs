@@ -266,6 +266,24 @@ public class LevelTests
 	}
 
 	[Fact]
+	public void AWonLevelThatOpensAChestLeavesTheHudWithTheServersCoins()
+	{
+		User user = MapTests.ToMap(8); // 14 stars: level 1 won again with 3 stars opens the first chest (15)
+		UnityEngine.Random.InitState(1);
+		TestGame.Click("Level 1");
+		GameHost.Wait(1);
+		TestGame.Click("pre-level(Clone)/Play");
+		TestGame.WaitFor(() => Has("tutorial(Clone)/Play"));
+		Deal();
+		Until(() => Has("result mobile(Clone)/Continue"), () => Move());
+		Assert.True(LevelModel.Instance.is_treasure_won);
+		TestGame.Click("result mobile(Clone)/Continue");
+		TestGame.WaitFor(() => GameHost.Find("Level 8") != null);
+		GameHost.Wait(10); // the chest's coins fly to the HUD
+		Assert.Equal(user.Cash.ToString(), GameHost.Find("HUD/coins").GetComponent<UILabel>().text);
+	}
+
+	[Fact]
 	public void DeckOutThenEndLevelIsGameOverThenTheResultWhoseRetryRestartsTheLevel()
 	{
 		GameServer server = LevelOne();
