@@ -52,7 +52,7 @@ public class EndBoosterPopUp : MonoBehaviour {
 	}
 	
 	public void DressMe(string type, bool resume, bool succes = false) {
-		
+		_pop_ups_controller = pop_ups_controller_go.GetComponent<PopUpsControllerGame>();
 		StartCoroutine(ShowIE());
 		
 		_type     = type;
@@ -63,7 +63,6 @@ public class EndBoosterPopUp : MonoBehaviour {
 		
 		if (_available) {
 			_dressed = true;
-			_pop_ups_controller = pop_ups_controller_go.GetComponent<PopUpsControllerGame>();
 			ItemVO itemVO       = AppModel.Instance.items_library[type];
 			
 			ClickSender cs = close_btn_go.GetComponent<ClickSender>();
