@@ -131,6 +131,7 @@ public static partial class Scenes
 		pc.end_game.GetComponent<ExitGame>().close_btn = Btn("Close", pc.end_game);
 
 		GameObject game_go = Obj("Game");
+		pc.end_game.GetComponent<ExitGame>().game_go = game_go;
 		game_go.AddComponent<RemoteManager>();
 		Game game = game_go.AddComponent<Game>();
 		game.tutorial_view_pf = game.tutorial_view_mobile_pf = TutorialViewPrefab("tutorial view");
