@@ -708,7 +708,7 @@ public class Game : MonoBehaviour {
             _tutorials_views.Add(go);
             tv = go.GetComponent<TutorialView>();
             message = TextUtil.Instance.GetText("arrow_tut_10_E");
-            tv.DressMe(message, 24, deck);
+            tv.DressMe(message, 24, level_time);
             level13TutorialCounter["time_counter"] = true;
             return;
         }
