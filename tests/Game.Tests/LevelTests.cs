@@ -247,8 +247,8 @@ public class LevelTests
 	{
 		GameServer server = LevelOne(8); // the table is cleared after the deck ran out, the joker kept
 		Deal();
-		Deck deck = GameHost.Find("Game/Deck").GetComponent<Deck>();
-		Shown shown = GameHost.Find("Game/points").AddComponent<Shown>();
+		Deck deck = GameObject.Find("Game/Deck").GetComponent<Deck>();
+		Shown shown = GameObject.Find("Game/points").AddComponent<Shown>();
 		int left = 0, jokers = 0;
 		Until(() => LevelModel.Instance.is_paused, () => {
 			left = DeckLeft();
@@ -280,7 +280,7 @@ public class LevelTests
 		TestGame.Click("result mobile(Clone)/Continue");
 		TestGame.WaitFor(() => GameHost.Find("Level 8") != null);
 		GameHost.Wait(10); // the chest's coins fly to the HUD
-		Assert.Equal(user.Cash.ToString(), GameHost.Find("HUD/coins").GetComponent<UILabel>().text);
+		Assert.Equal(user.Cash.ToString(), GameObject.Find("HUD/coins").GetComponent<UILabel>().text);
 	}
 
 	[Fact]
