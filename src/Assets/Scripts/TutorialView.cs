@@ -363,6 +363,7 @@ using System;
 						break;
 						
 					case 22:
+					case 24:
 						if(LevelModel.Instance.current_level == 11){
 						flag = true;
 						
@@ -382,17 +383,6 @@ using System;
 						arrow_go.transform.localPosition = (new Vector3(0f, -90f - resizeValue, 0f))* AppConfig.Instance.dialogsMulty;
 						pos = _main_target_go.transform.localPosition;	
 						pos.y = _main_target_go.transform.localPosition.y + 195f* AppConfig.Instance.dialogsMulty + resizeValue * AppConfig.Instance.dialogsMulty;		
-						pos.z = -10f;
-						gameObject.transform.localPosition = pos;}
-						break;
-					case 24:
-						if(LevelModel.Instance.current_level == 11){
-						flag = true;
-						
-						arrow_go.transform.localRotation = Quaternion.Euler(0f, 0f, 0f);
-						arrow_go.transform.localPosition = (new Vector3(0f, 90f + resizeValue, 0f)) * AppConfig.Instance.dialogsMulty;
-						pos = _main_target_go.transform.localPosition;	
-						pos.y = _main_target_go.transform.localPosition.y * 1f - 140f * AppConfig.Instance.dialogsMulty - resizeValue * AppConfig.Instance.dialogsMulty;	
 						pos.z = -10f;
 						gameObject.transform.localPosition = pos;}
 						break;
