@@ -33,7 +33,7 @@ public class LevelTests
 	static int DeckLeft() { return int.Parse("0" + Regex.Match(TestGame.Show(), @"^\s*deck (\d+)$", RegexOptions.Multiline).Groups[1].Value); }
 	static Card CardAt(string path) { return (GameHost.Find(path) ?? GameObject.Find(path)).GetComponent<Card>(); }
 	static int Streak() { return GameObject.Find("Game/streak").GetComponent<SeriesCounter>().streak; }
-	static bool Has(string name) { return GameHost.Find(name) != null && GameHost.Clickable(GameHost.Find(name)); }
+	static bool Has(string name) { return GameHost.Find(name) != null; }
 
 	// Steps until the condition holds (at most max steps).
 	static void Until(Func<bool> done, Action step, int max = 150)

@@ -60,9 +60,9 @@ public class SaveUserProgressCommand {
 		player.overall_score = Int(content, "overallScore");
 		player.treasures = Int(content, "treasures");
 		player.coins = Int(content, "coins");
-		player.cash += Int(content, "goldWon"); // the map adds the treasure itself, a paid booster takes its own price
 		lm.has_advanced_level = Convert.ToBoolean(Resolver.Resolve(content, "advanced") ?? false);
 		lm.gold_won = Int(content, "goldWon");
+		player.cash += lm.gold_won; // the map adds the treasure itself, a paid booster takes its own price
 		lm.is_treasure_won = Convert.ToBoolean(Resolver.Resolve(content, "treasureWon") ?? false);
 		Respond(true);
 	}
