@@ -57,7 +57,7 @@ public class TutorialTests
 		TestGame.Click("tutorial(Clone)/Play");
 		GameHost.Wait(1);
 		TestGame.Click("task panel(Clone)/Play");
-		TestGame.WaitFor(() => Hint() != null);
+		TestGame.WaitFor(() => Hint() != null && !string.IsNullOrEmpty(Hint().label_go.GetComponent<UILabel>().text));
 		TutorialView hint = Hint();
 		string text = hint.label_go.GetComponent<UILabel>().text;
 		Assert.True(text == TextUtil.Instance.GetText("arrow_tut_1") || text == TextUtil.Instance.GetText("arrow_tut_2"), text);
@@ -75,7 +75,7 @@ public class TutorialTests
 		GameHost.Wait(1);
 		TestGame.Click("task panel(Clone)/Play");
 		TestGame.WaitFor(() => GameObject.Find("tutorialPanel/tutorialCircle") != null);
-		Assert.Contains("Clear the sand", TestGame.Show());
+		TestGame.WaitFor(() => TestGame.Show().Contains("Clear the sand"), 1);
 		Assert.True(TableCardsWith("sand") > 0);
 		int quantity = AppModel.Instance.items_library[AppConfig.BOOST_CURE_ALL_SAND].quantity;
 

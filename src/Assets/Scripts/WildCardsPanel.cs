@@ -153,7 +153,7 @@ public class WildCardsPanel : MonoBehaviour
         Game game = game_go.GetComponent<Game>();
         game.WildCardUsed(card);
         game._level_time_cs.Resume();
-        item.quantity = 0;
+        item.quantity--;
         NGUITools.SetActive(this.gameObject, false);
     }
 
@@ -163,7 +163,7 @@ public class WildCardsPanel : MonoBehaviour
 
         Game game = game_go.GetComponent<Game>();
         game.WildCardUsed(c);
-        item.quantity = 0;
+        item.quantity--;
         NGUITools.SetActive(this.gameObject, false);
     }
 

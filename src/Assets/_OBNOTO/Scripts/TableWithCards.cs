@@ -105,7 +105,7 @@ public class TableWithCards : MonoBehaviour {
             for (int i = 0; i < _cards_quantity; i++) {
                 if (i == _cards_quantity - 1) {
                     _tcc_cs.GetCard(i).StartAnimation(delay * i, true);
-                    invoke_delay += delay;
+                    invoke_delay += delay * i;
                 } else {
                     _tcc_cs.GetCard(i).StartAnimation(delay * i, false);
                     if (i % 3 == 0) {
@@ -331,6 +331,10 @@ public class TableWithCards : MonoBehaviour {
             if (!c_w_i.killed) {
                 c_w_i_candidates.Add(i);
             }
+        }
+
+        if (c_w_i_candidates.Count < 1){
+            return 0;
         }
 
         c_w_i = _tcc_cs.GetCard(_tcc_cs.infected_cards[c_w_i_candidates[0]]);

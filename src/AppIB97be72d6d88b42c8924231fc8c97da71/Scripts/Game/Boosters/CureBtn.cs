@@ -97,6 +97,12 @@ public class CureBtn : MonoBehaviour {
 		else if (cse.id == AppConfig.BOOST_CURE_ALL_SAND) {
 			table_cs.CureSand(null);
 		}
+		else if (cse.id == AppConfig.BOOST_CURE_ALL_INFECTED) {
+			table_cs.CureAllInfected();
+		}
+		else if (cse.id == AppConfig.BOOST_CURE_ALL_WOOD) {
+			table_cs.CureAllWood();
+		}
 	}
 
 	public void Deactivate () {
