@@ -281,7 +281,7 @@ public class HUDGame : MonoBehaviour {
 
 
 			if ( !needDeactivate && AppModel.Instance.items_library != null && AppModel.Instance.items_library.ContainsKey(kvp.Key) == true ) {
-				if (PlayerModel.Instance.player.cash >= AppModel.Instance.items_library[kvp.Key].price  || tutorialMode) {
+				if (PlayerModel.Instance.player.cash >= AppModel.Instance.items_library[kvp.Key].price  || AppModel.Instance.items_library[kvp.Key].quantity > 0  || tutorialMode) {
 					kvp.Value.Undisable();
 				} else {
 					kvp.Value.Disable();
@@ -696,6 +696,8 @@ public class HUDGame : MonoBehaviour {
 					tween.onFinished += this.ExecuteDwarfBoost;
 					_pop_ups_controller_cs.Audio_Source.PlayOneShot( AppConfig.Instance.GetClipByName("frog-jump") );
 
+			} else {
+				Destroy(_dwarf_anim);
 			}
 
 
@@ -971,6 +973,10 @@ public class HUDGame : MonoBehaviour {
 		
 	}
 	
+	private void OnDestroy () {
+		LevelModel.Instance.DataUpdate -= this.LevelDataUpdated;
+	}
+	
 	
 	private void RemoveAllTooltips() {
 		if (openedTooltips != null  &&  openedTooltips.Count > 0) {
@@ -995,10 +1001,10 @@ public class HUDGame : MonoBehaviour {
 		float width = 110.0f * AppConfig.Instance.dialogsMulty  / AppConfig.Instance.pixelSize;	// регулируем ширину тултипа с учетом скейлинга планшетов
 		
 		if ( LevelModel.Instance.level.mode == "blitz"  &&  cse.id == AppConfig.BOOST_DWARF ) {
-			cse.id = AppConfig.BOOST_HORIZONTAL_EXPLOSIVES;
+			cse.id = AppConfig.BOOST_VERTICAL_EXPLOSIVES;
 		}
 		if ( LevelModel.Instance.level.mode == "blitz" && cse.id == AppConfig.BOOST_ELF ) {
-			cse.id = AppConfig.BOOST_VERTICAL_EXPLOSIVES;
+			cse.id = AppConfig.BOOST_HORIZONTAL_EXPLOSIVES;
 		}
 
 		ItemVO boost = AppModel.Instance.items_library[cse.id];
