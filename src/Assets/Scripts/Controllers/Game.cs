@@ -314,7 +314,7 @@ public class Game : MonoBehaviour {
 			if (LevelModel.Instance.current_level == 5 && _deck_cs.NumberOfRemainingCards() == 24) {
 				need_to_show = true;
 			}
-			if ((_deck_cs.NumberOfRemainingCards() + 5 == f.card_threshold && ran <= f.chance) || need_to_show) {
+			if (ferry_friend_go == null && ((_deck_cs.NumberOfRemainingCards() + 5 == f.card_threshold && ran <= f.chance) || need_to_show)) {
 				ferry_friend_go = NGUITools.AddChild(this.gameObject, ferry_friend_helper_pf);
 				Vector3 localPos = new Vector3(-280f, -600f, -15);
 				ferry_friend_go.transform.localPosition = localPos;
@@ -1202,7 +1202,7 @@ public class Game : MonoBehaviour {
 
 	void AllTasksCompleted() {
 		//level has been beaten
-		if (LevelModel.Instance.score > LevelModel.Instance.level.stars[0]) {
+		if (LevelModel.Instance.score >= LevelModel.Instance.level.stars[0]) {
 			GameOver();
 		}
 	}
@@ -1514,7 +1514,7 @@ public class Game : MonoBehaviour {
 	void AddPoints(AddPointsEventArgs e) {
 		double score_to_add = 0;
 		if (e.points_type == "table") {
-			if (_series_counter_cs.max_streak > AppConfig.Instance.STREAK_MULTIPLIER_BORDER) {
+			if (_series_counter_cs.streak > AppConfig.Instance.STREAK_MULTIPLIER_BORDER) {
 				score_to_add = e.points_to_add * _points_multiplier * 10f;
 			}else if (_series_counter_cs.streak > 1) {
 				score_to_add = e.points_to_add * _points_multiplier * (AppConfig.Instance.POINTS_COEFFICIENT + (_series_counter_cs.streak-2) * AppConfig.Instance.POINTS_STEP);
