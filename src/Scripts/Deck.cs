@@ -533,7 +533,7 @@ public class Deck : MonoBehaviour {
     /// <param name="tween">Tween.</param>
     private void RemoveCards(UITweener tween) {
 		if (tween != null) {
-			tween.onFinished -= AddCards;
+			tween.onFinished -= RemoveCards;
 			NGUITools.SetActive(tween.gameObject, false);
 			Destroy(tween.gameObject);
 			int quantity = LevelModel.Instance.level.i_b_strength[1];

@@ -471,6 +471,7 @@ public class HUD : MonoBehaviour {
 				_life_label_txt.text = TextUtil.Instance.GetText("text_nextLifeIn");
 			}
 			_life_txt.text = PlayerModel.Instance.player.lives.ToString();
+			NGUITools.SetActive(add_life,true);
 
 		} else {
 			_life_label_txt.text = TextUtil.Instance.GetText("text_unlimitedLives");

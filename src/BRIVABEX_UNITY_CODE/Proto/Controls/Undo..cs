@@ -37,6 +37,7 @@ public class UndoBtn : MonoBehaviour
 	
 	public void BuyMode()
 	{
+		_buy_mode = true;
 		buy_icon_go.enabled = true;
 		buy_icon_go.MakePixelPerfect();
 		

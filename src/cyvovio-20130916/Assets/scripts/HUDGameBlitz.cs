@@ -239,7 +239,9 @@ public class HUDGameBlitz : MonoBehaviour
 
         if (ChronoModel.Instance.unlimited_lifes_time < 0)
         {
+            _life_label_txt.text = TextUtil.Instance.GetText("text_nextLifeIn");
             _life_txt.text = string.Empty + PlayerModel.Instance.player.lives;
+            NGUITools.SetActive(add_life, true);
         }
         else
         {
@@ -424,7 +426,7 @@ public class HUDGameBlitz : MonoBehaviour
         game_cs.CheckTimeLine();
     }
 
-    private void OnDisable()
+    private void OnDestroy()
     {
         _add_cash_btn.MouseClick -= ShowPanel;
         _add_coins_btn.MouseClick -= ShowPanel;
