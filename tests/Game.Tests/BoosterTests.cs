@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using GameServerStandIn;
 using Prime31;
 using UnityEngine;
@@ -96,12 +97,13 @@ public class BoosterTests
 	[Fact]
 	public void CureButtonsAreFreeWithStockElseBought()
 	{
-		Play(35, u => u.Items["boost_cure_all_cobeweb"] = 1);
+		Play(35, u => { u.Items["boost_cure_all_cobeweb"] = 1; u.Cash = 10; });
 		Assert.Equal(3, Marked("cobweb").Length);
+		Assert.Equal("cobeweb", Look("cure_1"));
 		TestGame.Click("cure_1");
 		Assert.Empty(Marked("cobweb"));
 		Assert.Equal("cobeweb off grey", Look("cure_1"));
-		Coins(500);
+		Coins(10);
 
 		Play(53);
 		Assert.Equal(2, Marked("wax").Length);
@@ -125,6 +127,19 @@ public class BoosterTests
 		Assert.Empty(Marked(mark));
 		Assert.Equal(cure + " off grey", Look("cure_1"));
 		Coins(470);
+	}
+
+	[Theory]
+	[InlineData(74, "infected")]
+	[InlineData(95, "wood")]
+	public void TheCureButtonsOwnCureClearsItsObstacle(int level, string mark)
+	{
+		Play(level);
+		GameObject go = GameObject.Find("cure_1");
+		// nothing in the game calls it: the button is asked as its click would
+		go.GetComponent<CureBtn>().Cure(go.GetComponent<ClickSender>().click_sender_event);
+		GameHost.Wait(4);
+		Assert.Empty(Marked(mark));
 	}
 
 	[Fact]
@@ -247,6 +262,8 @@ public class BoosterTests
 		TestGame.Click("exit(Clone)/Exit now");
 		TestGame.WaitFor(() => Application.loadedLevelName == "MapScene");
 		TestGame.WaitFor(() => TestGame.Server.State.Stats.Any(s => s.Contains("exit")));
+		Delegate handlers = (Delegate)typeof(LevelModel).GetField("DataUpdate", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(LevelModel.Instance);
+		Assert.DoesNotContain(handlers == null ? new Delegate[0] : handlers.GetInvocationList(), d => d.Target is HUDGame);
 	}
 
 	[Fact]
