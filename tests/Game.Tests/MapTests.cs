@@ -108,6 +108,22 @@ public class MapTests
 	}
 
 	[Fact]
+	public void TheExtraTimeBoosterHiddenOnUntimedLevelsIsChargedOnceOnATimedOne()
+	{
+		ToMap(41);
+		for (int i = 0; i < 2; i++) {
+			TestGame.Click("Level 40");
+			GameHost.Wait(1);
+			TestGame.Click("pre-level(Clone)/Close");
+			GameHost.Wait(1);
+		}
+		TestGame.Click("Level 41");
+		GameHost.Wait(1);
+		TestGame.Click("booster_6");
+		Assert.Equal(450, PlayerModel.Instance.player.cash);
+	}
+
+	[Fact]
 	public void TooFewCoinsForABoosterOpensTheCoinsShop()
 	{
 		ToMap(3, u => u.Cash = 30);

@@ -474,6 +474,9 @@ public class PreLevelPuzzle : MonoBehaviour {
 			_time_task = false;
 			
 			if(_booster_buttons.Count>5){
+				ClickSender cs = _booster_buttons[5].GetComponent<ClickSender>();
+				cs.MouseClick -= SelectBooster;
+				cs.MouseHold -= ShowTooltipBooster;
 				_booster_buttons.RemoveAt(5);
 			}
 			if(tablet_mode) {
@@ -662,6 +665,7 @@ public class PreLevelPuzzle : MonoBehaviour {
 			ClickSender csTemp = _booster_buttons[i].GetComponent<ClickSender>();
 			csTemp.MouseClick -= SelectBooster;
 			csTemp.MouseClick -= DeselectBooster;
+			csTemp.MouseHold -= ShowTooltipBooster;
 			
 			BoosterSelector temp=_booster_buttons[i].GetComponent<BoosterSelector>();
 			temp.GrayMe(false);
