@@ -227,6 +227,24 @@ public class BoosterTests
 		TestGame.Click("end booster(Clone)/End level");
 		TestGame.WaitFor(() => GameObject.Find("result(Clone)") != null || GameObject.Find("result mobile(Clone)") != null);
 		Assert.False(LevelModel.Instance.won);
+		// nothing in the game hides it: the level's controller is asked as a panel would
+		AppConfig.Instance.popupsController.HidePanel("result");
+		Assert.True(GameObject.Find("result(Clone)") == null && GameObject.Find("result mobile(Clone)") == null);
+	}
+
+	[Fact]
+	public void AFailedEndBoosterBuyTakesTheWaitingAwayAndLeavesTheOfferOpen()
+	{
+		Play(23);
+		while (Deck()._selected_card_id >= 0)
+			TestGame.Click("deck card(Clone)");
+		TestGame.Click("Buy cards");
+		TestGame.Server.Stop();
+		TestGame.Click("end booster(Clone)/Buy");
+		TestGame.WaitFor(() => TestGame.Show().Contains("Connection problem"), 5);
+		Assert.False(AppConfig.Instance.popupsController.waiting.gameObject.activeSelf);
+		Assert.NotNull(GameHost.Find("end booster(Clone)/End level"));
+		Assert.Equal(500, PlayerModel.Instance.player.cash);
 	}
 
 	[Fact]

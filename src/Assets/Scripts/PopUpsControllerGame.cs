@@ -478,9 +478,9 @@ public class PopUpsControllerGame : PopUpsControllerBase
 			NGUITools.SetActive(waiting.gameObject, false);
 		}
 
-		if (panel_id == "result")
+		if (panel_id == "result" && createdDialogs.ContainsKey(panel_id))
 		{
-            NGUITools.SetActive(result, false);
+            NGUITools.SetActive(createdDialogs[panel_id], false);
 		}
 
 		if (Audio_Source && panel_id != "waiting")

@@ -182,6 +182,8 @@ public class EndBoosterPopUp : MonoBehaviour {
 	}
 	
 	private void OnFail(object data) {
+		_pop_ups_controller.waiting.FadeOutNoBack(0.04f, 0);
+		
 		AppConfig.Instance.popupsController.ShowPanel("connection_problem");
 	}
 	
