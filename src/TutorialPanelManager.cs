@@ -302,7 +302,7 @@ public class TutorialPanelManager : MonoBehaviour {
 		
 		yield return new WaitForSeconds(0.1f);
 
-		Vector3 tutPos = this.hud.cure_1.transform.localPosition + new Vector3(-302f, 60f, 0f) * AppConfig.Instance.dialogsMulty;
+		Vector3 tutPos = this.CureButton(AppConfig.BOOST_CURE_ALL_SAND).transform.localPosition + new Vector3(-302f, 60f, 0f) * AppConfig.Instance.dialogsMulty;
 		tutPos.y -= Screen.height * 0.5f * AppConfig.Instance.pixelSize;
 		tutPos.z = -10;
 		this.tutorialCircle.transform.localPosition = tutPos;
@@ -329,7 +329,7 @@ public class TutorialPanelManager : MonoBehaviour {
 		this.hud.tutorialMode = true;
 		ClickSenderEvent cse = new ClickSenderEvent();
 		cse.id = AppConfig.BOOST_CURE_ALL_SAND;
-		cse.clicked_game_object = this.hud.cure_1;
+		cse.clicked_game_object = this.CureButton(cse.id);
 		this.hud.CureAction(cse);
 		this.hud.tutorialMode = false;
 		NGUITools.SetActive(this.gameObject, false);
@@ -344,7 +344,7 @@ public class TutorialPanelManager : MonoBehaviour {
 		
 		yield return new WaitForSeconds(0.1f);
 
-		Vector3 tutPos = this.hud.cure_1.transform.localPosition + new Vector3(-302f, 60f, 0f) * AppConfig.Instance.dialogsMulty;
+		Vector3 tutPos = this.CureButton(AppConfig.BOOST_CURE_ALL_COBEWEB).transform.localPosition + new Vector3(-302f, 60f, 0f) * AppConfig.Instance.dialogsMulty;
 		tutPos.y -= Screen.height * 0.5f * AppConfig.Instance.pixelSize;
 		tutPos.z = -10;
 		this.tutorialCircle.transform.localPosition = tutPos;
@@ -393,7 +393,7 @@ public class TutorialPanelManager : MonoBehaviour {
 		
 		yield return new WaitForSeconds(0.1f);
 
-		Vector3 tutPos = this.hud.cure_1.transform.localPosition + new Vector3(-302f, 60f, 0f) * AppConfig.Instance.dialogsMulty;
+		Vector3 tutPos = this.CureButton(AppConfig.BOOST_CURE_ALL_WAX).transform.localPosition + new Vector3(-302f, 60f, 0f) * AppConfig.Instance.dialogsMulty;
 		tutPos.y -= Screen.height * 0.5f * AppConfig.Instance.pixelSize;
 		tutPos.z = -10;
 		this.tutorialCircle.transform.localPosition = tutPos;
@@ -435,7 +435,7 @@ public class TutorialPanelManager : MonoBehaviour {
 		
 		yield return new WaitForSeconds(0.1f);
 
-		Vector3 tutPos = this.hud.cure_1.transform.localPosition + new Vector3(-302f, 60f, 0f) * AppConfig.Instance.dialogsMulty;
+		Vector3 tutPos = this.CureButton(AppConfig.BOOST_CURE_ALL_FROZEN).transform.localPosition + new Vector3(-302f, 60f, 0f) * AppConfig.Instance.dialogsMulty;
 		tutPos.y -= Screen.height * 0.5f * AppConfig.Instance.pixelSize;
 		tutPos.z = -10;
 		this.tutorialCircle.transform.localPosition = tutPos;
@@ -462,7 +462,7 @@ public class TutorialPanelManager : MonoBehaviour {
 		this.hud.tutorialMode = true;
 		ClickSenderEvent cse = new ClickSenderEvent();
 		cse.id = AppConfig.BOOST_CURE_ALL_FROZEN;
-		cse.clicked_game_object = this.hud.cure_1;
+		cse.clicked_game_object = this.CureButton(cse.id);
 		this.hud.CureAction(cse);
 		this.hud.tutorialMode = false;
 		NGUITools.SetActive(this.gameObject, false);
@@ -477,7 +477,7 @@ public class TutorialPanelManager : MonoBehaviour {
 		
 		yield return new WaitForSeconds(0.1f);
 
-		Vector3 tutPos = this.hud.cure_1.transform.localPosition + new Vector3(-302f, 60f, 0f) * AppConfig.Instance.dialogsMulty;
+		Vector3 tutPos = this.CureButton(AppConfig.BOOST_CURE_ALL_INFECTED).transform.localPosition + new Vector3(-302f, 60f, 0f) * AppConfig.Instance.dialogsMulty;
 		tutPos.y -= Screen.height * 0.5f * AppConfig.Instance.pixelSize;
 		tutPos.z = -10;
 		this.tutorialCircle.transform.localPosition = tutPos;
@@ -504,7 +504,7 @@ public class TutorialPanelManager : MonoBehaviour {
 		this.hud.tutorialMode = true;
 		ClickSenderEvent cse = new ClickSenderEvent();
 		cse.id = AppConfig.BOOST_CURE_ALL_INFECTED;
-		cse.clicked_game_object = this.hud.cure_1;
+		cse.clicked_game_object = this.CureButton(cse.id);
 		this.hud.CureAction(cse);
 		this.hud.tutorialMode = false;
 		NGUITools.SetActive(this.gameObject, false);

@@ -90,6 +90,32 @@ public class TutorialTests
 		Assert.Contains("deck 22", TestGame.Show());
 	}
 
+	[Theory]
+	[InlineData(52, "wax")]
+	[InlineData(62, "frozen")]
+	public void InLevelCureTutorialPointsAtAndUsesItsOwnCureButton(int n, string cure)
+	{
+		MapTests.ToMap(n);
+		TestGame.Click("Level " + n);
+		// a cobweb as well: its cure takes the first cure button, the level's own cure the second
+		LevelModel.Instance.level.cards.First(c => !c.goal && !c.wax_mode && !c.ice_mode && !c.wax_cure && !c.ice_cure).cobweb_mode = true;
+		TestGame.WaitFor(() => GameHost.Find("pre-level(Clone)/Play") != null);
+		TestGame.Click("pre-level(Clone)/Play");
+		TestGame.WaitFor(() => GameHost.Find("tutorial(Clone)/Play") != null);
+		TestGame.Click("tutorial(Clone)/Play");
+		GameHost.Wait(1);
+		HUDGame hud = (HUDGame)Object.FindObjectOfType(typeof(HUDGame));
+		hud.cure_2.transform.localPosition = new Vector3(120f, 0f, 0f);
+		TestGame.Click("task panel(Clone)/Play");
+		TestGame.WaitFor(() => GameObject.Find("tutorialPanel/tutorialCircle") != null);
+		Assert.Equal(120f - 302f * AppConfig.Instance.dialogsMulty, GameObject.Find("tutorialPanel/tutorialCircle").transform.localPosition.x, 3);
+
+		TestGame.Click("tutorialPanel/tutorialCircle");
+		GameHost.Wait(2);
+		Assert.Equal("cobeweb", GameObject.Find("HUD/cure_1/look").GetComponent<UILabel>().text);
+		Assert.StartsWith(cure + " off", GameObject.Find("HUD/cure_2/look").GetComponent<UILabel>().text);
+	}
+
 	[Fact]
 	public void PreLevelBoosterTutorialSelectsTheBoosterFreeAndItsBoxStartsTheLevel()
 	{
