@@ -202,7 +202,7 @@ public class Result : MonoBehaviour {
 					tasks[i].Fail(TextUtil.Instance.GetText("task_"+LevelModel.Instance.level.tasks[i], label_params));
 					if(!failTaskSent) {
 						failTaskSent = true;
-						AppModel.Instance.SendStats_post_level_fail(lost_reasons[i], LevelModel.Instance.current_level);
+						AppModel.Instance.SendStats_post_level_fail(lost_reasons[LevelModel.Instance.level.tasks[i]], LevelModel.Instance.current_level);
 					}
 				}
 			

@@ -203,10 +203,11 @@ public class PreLevelTutorialPanelManager : MonoBehaviour
         this.OnClickAction = "none";
         this.tutorialCircle.actionStep = "none";
         yield return new WaitForSeconds(0.2f);
-        iTween tw = this.tutorial1Boxes.gameObject.GetComponent<iTween>();
+        iTween tw = this.tutorialCircle.gameObject.GetComponent<iTween>();
         if (tw != null)
         {
             UnityEngine.Object.Destroy(tw);
+            this.tutorialCircle.transform.localScale = this.tutorial1BoxesSize;
             yield return new WaitForSeconds(0.1f);
         }
         NGUITools.SetActive(this.tutorialCircle.gameObject, false);
@@ -295,10 +296,11 @@ public class PreLevelTutorialPanelManager : MonoBehaviour
         this.OnClickAction = "none";
         this.tutorialCircle.actionStep = "none";
         yield return new WaitForSeconds(0.2f);
-        iTween tw = this.tutorial1Boxes.gameObject.GetComponent<iTween>();
+        iTween tw = this.tutorialCircle.gameObject.GetComponent<iTween>();
         if (tw != null)
         {
             UnityEngine.Object.Destroy(tw);
+            this.tutorialCircle.transform.localScale = this.tutorial1BoxesSize;
             yield return new WaitForSeconds(0.1f);
         }
         NGUITools.SetActive(this.tutorialCircle.gameObject, false);
@@ -387,10 +389,11 @@ public class PreLevelTutorialPanelManager : MonoBehaviour
         this.OnClickAction = "none";
         this.tutorialCircle.actionStep = "none";
         yield return new WaitForSeconds(0.2f);
-        iTween tw = this.tutorial1Boxes.gameObject.GetComponent<iTween>();
+        iTween tw = this.tutorialCircle.gameObject.GetComponent<iTween>();
         if (tw != null)
         {
             UnityEngine.Object.Destroy(tw);
+            this.tutorialCircle.transform.localScale = this.tutorial1BoxesSize;
             yield return new WaitForSeconds(0.1f);
         }
         NGUITools.SetActive(this.tutorialCircle.gameObject, false);
@@ -479,10 +482,11 @@ public class PreLevelTutorialPanelManager : MonoBehaviour
         this.OnClickAction = "none";
         this.tutorialCircle.actionStep = "none";
         yield return new WaitForSeconds(0.2f);
-        iTween tw = this.tutorial1Boxes.gameObject.GetComponent<iTween>();
+        iTween tw = this.tutorialCircle.gameObject.GetComponent<iTween>();
         if (tw != null)
         {
             UnityEngine.Object.Destroy(tw);
+            this.tutorialCircle.transform.localScale = this.tutorial1BoxesSize;
             yield return new WaitForSeconds(0.1f);
         }
         NGUITools.SetActive(this.tutorialCircle.gameObject, false);
@@ -571,10 +575,11 @@ public class PreLevelTutorialPanelManager : MonoBehaviour
         this.OnClickAction = "none";
         this.tutorialCircle.actionStep = "none";
         yield return new WaitForSeconds(0.2f);
-        iTween tw = this.tutorial1Boxes.gameObject.GetComponent<iTween>();
+        iTween tw = this.tutorialCircle.gameObject.GetComponent<iTween>();
         if (tw != null)
         {
             UnityEngine.Object.Destroy(tw);
+            this.tutorialCircle.transform.localScale = this.tutorial1BoxesSize;
             yield return new WaitForSeconds(0.1f);
         }
         NGUITools.SetActive(this.tutorialCircle.gameObject, false);
@@ -663,10 +668,11 @@ public class PreLevelTutorialPanelManager : MonoBehaviour
         this.OnClickAction = "none";
         this.tutorialCircle.actionStep = "none";
         yield return new WaitForSeconds(0.2f);
-        iTween tw = this.tutorial1Boxes.gameObject.GetComponent<iTween>();
+        iTween tw = this.tutorialCircle.gameObject.GetComponent<iTween>();
         if (tw != null)
         {
             UnityEngine.Object.Destroy(tw);
+            this.tutorialCircle.transform.localScale = this.tutorial1BoxesSize;
             yield return new WaitForSeconds(0.1f);
         }
         NGUITools.SetActive(this.tutorialCircle.gameObject, false);

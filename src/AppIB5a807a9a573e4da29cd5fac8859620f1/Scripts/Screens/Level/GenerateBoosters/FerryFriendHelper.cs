@@ -46,9 +46,10 @@ public class FerryFriendHelper : MonoBehaviour {
 			TweenPosition tp = TweenPosition.Begin(gameObject, 1f, pos);
 
 			foreach(KeyValuePair<string, UserVO> item in PlayerModel.Instance.random_friends) {
-				if(item.Value.user_id != PlayerModel.Instance.player.user_id && Random.Range(0, 100) > 70) {
+				if(item.Value.user_id != PlayerModel.Instance.player.user_id) {
 					_friend = item.Value;
-					break;
+					if(Random.Range(0, 100) > 70)
+						break;
 				}
 			}
 

@@ -14,7 +14,7 @@ public class LevelsContainer : MonoBehaviour {
         	GameObject g = (GameObject)o;
         	name = g.name;
             if (name.StartsWith("Level Placeholder")) {
-                levels.Add(name, g);
+                levels[name] = g;
             }
         }
 	}
