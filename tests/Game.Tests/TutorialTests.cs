@@ -109,7 +109,7 @@ public class TutorialTests
 		TestGame.Click("task panel(Clone)/Play");
 		TestGame.WaitFor(() => GameObject.Find("tutorialPanel/tutorialCircle") != null);
 		Assert.Equal(120f - 302f * AppConfig.Instance.dialogsMulty, GameObject.Find("tutorialPanel/tutorialCircle").transform.localPosition.x, 3);
-
+		GameHost.Wait(0.5f);
 		TestGame.Click("tutorialPanel/tutorialCircle");
 		GameHost.Wait(2);
 		Assert.Equal("cobeweb", GameObject.Find("HUD/cure_1/look").GetComponent<UILabel>().text);
