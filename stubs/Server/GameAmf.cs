@@ -176,7 +176,7 @@ namespace GameServerStandIn
 			r["items"] = Dense(GameData.Items.Select(i => (object)ItemObject(i, u)));
 			r["config"] = Assoc(GameData.Config());
 			r["userData"] = UserData(u);
-			IEnumerable<User> friends = u.Type == "fb" ? ServerState.FriendIds.Where(id => id != u.Id).Select(id => State.Find("fb", id)) : Enumerable.Empty<User>();
+			IEnumerable<User> friends = u.Type == "fb" ? ServerState.FriendIds.Where(id => id != u.Id).Concat(State.PlayerAmongFriends ? new[] { u.Id } : new string[0]).Select(id => State.Find("fb", id)) : Enumerable.Empty<User>();
 			r["friends"] = Dense(friends.Select(f => (object)Obj("userId", f.Id, "username", f.Name, "photoPath", Photo(f), "overallScore", f.OverallScore, "maxLevel", f.MaxLevel, "highScores", f.HighScores)));
 			r["lives"] = Lives(u, now);
 			r["timestamp"] = Math.Floor(now);

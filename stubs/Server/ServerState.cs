@@ -78,6 +78,7 @@ namespace GameServerStandIn
 		public readonly List<string> Stats = new List<string>(); // the last events received (JSON), then dropped
 		public readonly List<string> Stories = new List<string>(); // the Facebook story posts received: action and fields
 		public int NewPlayerMaxLevel = 1;
+		public bool PlayerAmongFriends; // the game init lists a Facebook player among its own friends
 		int _nextMobi = 500001;
 
 		public static readonly string[] FriendIds = { "100002", "100003", "100004" };

@@ -82,4 +82,30 @@ public class StartTests
 		Assert.Equal("100001", PlayerModel.Instance.player.user_id);
 		Assert.Equal(5, server.State.Find("fb", "100001").MaxLevel);
 	}
+
+	[Fact]
+	public void ReloadOnTheMapKeepsAReturningGuestAGuest()
+	{
+		GameServer server = TestGame.Fresh(3);
+		GuestFirstRun();
+		TestGame.WaitFor(() => Application.loadedLevelName == "MapScene");
+		AppConfig.Instance.popupsController.ShowPanel("connection_problem");
+		GameHost.Wait(1);
+		TestGame.Click("Reload");
+		GameHost.Wait(1);
+		TestGame.WaitFor(() => Application.loadedLevelName == "MapScene");
+		Assert.Equal("guest", AppModel.Instance.user_type);
+		Assert.Null(server.State.Find("fb", "100001"));
+	}
+
+	[Fact]
+	public void FacebookPlayerListedAmongItsFriendsReachesTheMap()
+	{
+		GameServer server = TestGame.Fresh(3);
+		server.State.PlayerAmongFriends = true;
+		GameHost.Start();
+		TestGame.Click("Play");
+		TestGame.WaitFor(() => Application.loadedLevelName == "MapScene");
+		Assert.Same(PlayerModel.Instance.player, PlayerModel.Instance.friends["100001"]);
+	}
 }

@@ -487,7 +487,7 @@ public class ApplicationInitCommand : MonoBehaviour {
 				
 		}
 
-        PlayerModel.Instance.friends.Add(PlayerModel.Instance.player.user_id, PlayerModel.Instance.player);
+        PlayerModel.Instance.friends[PlayerModel.Instance.player.user_id] = PlayerModel.Instance.player;
 				
 		//// lives
 		Amf3Array lives = (Amf3Array)Resolver.Resolve(response, new string[]{"lives"});

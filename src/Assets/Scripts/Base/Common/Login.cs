@@ -74,7 +74,7 @@ public class Login : MonoBehaviour {
 		}
 
 		
-		if(!string.IsNullOrEmpty(PlayerModel.Instance.player.user_id)) {
+		if(!string.IsNullOrEmpty(PlayerModel.Instance.player.user_id) && TextUtil.Instance.lang.Count == 0) {
 			FbLogin();
 		} else {
 			NGUITools.SetActive(registerUser.gameObject, true);
