@@ -114,9 +114,10 @@ public class AppModel : MonoBehaviour
                 PlayerPrefs.SetInt("map_backgrounds_ready_12_2016", 0);
 
                 string urlToDownload = url + downloadSourceName;
+                string sourceType = downloadSourceType, sourceName = downloadSourceName;
                 try
                 {
-                    WWWSingleton.Instance.RunRequestGetBytes(urlToDownload, SaveBytes);
+                    WWWSingleton.Instance.RunRequestGetBytes(urlToDownload, delegate (byte[] bytes) { downloadSourceType = sourceType; downloadSourceName = sourceName; SaveBytes(bytes); });
                 }
                 catch (System.Exception ex)
                 {
@@ -142,7 +143,7 @@ public class AppModel : MonoBehaviour
 
         if(levelId > 0)
         {
-            i = Mathf.FloorToInt(levelId / 20) + 1;
+            i = Mathf.FloorToInt((levelId - 1) / 20) + 1;
             if (levelId < 21)
             {
                 GetBackgroundIfNeeded();
@@ -166,9 +167,10 @@ public class AppModel : MonoBehaviour
         if (!File.Exists(path))
         {
             string urlToDownload = url + downloadSourceName;
+            string sourceType = downloadSourceType, sourceName = downloadSourceName;
             try
             {
-                WWWSingleton.Instance.RunRequestGetBytes(urlToDownload, SaveBytes);
+                WWWSingleton.Instance.RunRequestGetBytes(urlToDownload, delegate (byte[] bytes) { downloadSourceType = sourceType; downloadSourceName = sourceName; SaveBytes(bytes); });
             }
             catch (System.Exception ex)
             {

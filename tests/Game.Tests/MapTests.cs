@@ -173,4 +173,16 @@ public class MapTests
 		TestGame.WaitFor(() => GameObject.Find("jeep(Clone)") == null, 10);
 		Assert.Contains("[Map panel/levelsContainer/Level 3] current | 3", TestGame.Show());
 	}
+
+	[Fact]
+	public void ALevelBackgroundAskedWhileAMapBackgroundDownloadsIsSavedUnderItsOwnName()
+	{
+		ToMap(3);
+		AppModel.Instance.GetBackgroundIfNeeded();
+		AppModel.Instance.GetLevelBackgroundIfNeeded(41);
+		GameHost.Wait(2);
+		string device = retinaProAtlasController.realDeviceName;
+		Assert.True(System.IO.File.Exists(System.IO.Path.Combine(Application.persistentDataPath, "MapBackgrounds_07_2015", device, "map_3.jpg")));
+		Assert.True(System.IO.File.Exists(System.IO.Path.Combine(Application.persistentDataPath, "LevelsBackgrounds", device, "zone-3.jpg")));
+	}
 }
