@@ -79,4 +79,18 @@ public class AmfDataTests
 		Assert.Equal(("100002", 3, 9000), (user.user_id, user.max_level, user.overall_score));
 		Assert.Equal((4000, 2), (user.hi_scores[1], user.stars[1]));
 	}
+
+	[Fact]
+	public void ARequestPostsItsMessageAndNothingAfterIt()
+	{
+		byte[] data = new AMFRequest("InitService", "game", new Amf3Array()).parsePostData();
+		MemoryStream stream = new MemoryStream(data);
+		AmfParser parser = new AmfParser(stream);
+		parser.ReadInt16();
+		parser.ReadInt16();
+		AmfHeader.Read(parser);
+		parser.ReadInt16();
+		Assert.Equal("InitService.game", AmfBody.Read(parser).Target);
+		Assert.Equal(data.Length, stream.Position);
+	}
 }

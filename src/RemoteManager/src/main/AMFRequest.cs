@@ -156,7 +156,7 @@ public class AMFRequest : IRequest
 
 		_current++;
 
-		byte[] data = stream.GetBuffer();
+		byte[] data = stream.ToArray();
 		stream.Close();
 		
 		return data;

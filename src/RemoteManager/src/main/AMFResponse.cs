@@ -22,7 +22,7 @@ public class AMFResponse
 		_type = (int) reader.ReadInt16();
 		
 		short headersCount = reader.ReadInt16();
-		if (headersCount > 0) 
+		for (int i = 0; i < headersCount; i++) 
 		{
 			_header = AmfHeader.Read(reader);
 		}
