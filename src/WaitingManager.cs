@@ -49,6 +49,7 @@ public class WaitingManager : MonoBehaviour
 			return;
 		}
 		
+		StopAllCoroutines();
 		NGUITools.SetActive(this.gameObject, true);
 		
 		NGUITools.SetActive(background.gameObject, true);
@@ -67,6 +68,7 @@ public class WaitingManager : MonoBehaviour
 			return;
 		}
 		
+		StopAllCoroutines();
 		NGUITools.SetActive(this.gameObject, true);
 		
 		NGUITools.SetActive(background.gameObject, true);

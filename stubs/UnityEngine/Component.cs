@@ -40,6 +40,7 @@ namespace UnityEngine
 		internal override void Bind(GameObject g) { base.Bind(g); awoken = started = live = false; }
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.Start(this, routine); }
+		public void StopAllCoroutines() { Engine.Stop(this); }
 
 		// Calls the named method after that much game time.
 		public void Invoke(string methodName, float time) { Engine.invokes.Add((this, methodName, Engine.now + time)); }

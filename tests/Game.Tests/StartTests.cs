@@ -108,4 +108,19 @@ public class StartTests
 		TestGame.WaitFor(() => Application.loadedLevelName == "MapScene");
 		Assert.Same(PlayerModel.Instance.player, PlayerModel.Instance.friends["100001"]);
 	}
+
+	[Fact]
+	public void TheWaitingScreenShownAgainWhileItFadesOutStaysShown()
+	{
+		TestGame.Fresh();
+		GameHost.Start();
+		WaitingManager waiting = AppConfig.Instance.loginManager.wManager;
+		waiting.FadeIn();
+		GameHost.Wait(1);
+		waiting.FadeOut();
+		Engine.Frame();
+		waiting.FadeIn();
+		GameHost.Wait(3);
+		Assert.True(waiting.gameObject.activeSelf);
+	}
 }
