@@ -66,6 +66,7 @@ namespace Prime31
 		public static void testReset()
 		{
 			FacebookAndroid.logout();
+			FacebookAndroid.testHoldPublish = false;
 			_requests = null;
 			_nextRequest = 1;
 		}
@@ -223,8 +224,19 @@ public static class FacebookAndroid
 			FacebookManager.Reauthorized(new Prime31.P31Error("The session is not open"));
 			return;
 		}
+		if (testHoldPublish) { _heldPublish = permissions; return; }
 		foreach (string p in permissions ?? new string[0]) if (!_permissions.Contains(p)) _permissions.Add(p);
 		FacebookManager.Reauthorized(null);
+	}
+
+	// Test only: when set, a request for more permissions waits for testAnswerPublish, as the device's dialog waits for the player.
+	public static bool testHoldPublish;
+	private static string[] _heldPublish;
+
+	public static void testAnswerPublish(bool grant)
+	{
+		if (grant) foreach (string p in _heldPublish ?? new string[0]) if (!_permissions.Contains(p)) _permissions.Add(p);
+		FacebookManager.Reauthorized(grant ? null : new Prime31.P31Error("The user declined"));
 	}
 
 	public static void logout()

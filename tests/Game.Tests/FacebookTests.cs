@@ -196,4 +196,16 @@ public class FacebookTests
 		TestGame.Click("Guest");
 		TestGame.WaitFor(() => GameObject.Find("HUD/Facebook") != null);
 	}
+
+	[Fact]
+	public void ADeclinedPublishPermissionSendsNoStory()
+	{
+		GameServer server = FacebookPlayer();
+		FacebookAndroid.testHoldPublish = true;
+		FacebookController.Instance.DoCompleteLevelCall(3, 1000, 1);
+		FacebookAndroid.testAnswerPublish(false);
+		GameHost.Wait(1);
+		Assert.DoesNotContain(server.State.Stories, s => s.StartsWith("complete_level "));
+		Assert.False(FacebookController.Instance.isPublishAllowed());
+	}
 }

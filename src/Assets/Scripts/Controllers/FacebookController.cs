@@ -539,9 +539,6 @@ public class FacebookController : Prime31.MonoBehaviourGUI
 			
 			string[] publishPermissions = { "publish_actions" };
 			FacebookAndroid.reauthorizeWithPublishPermissions(publishPermissions, FacebookSessionDefaultAudience.EVERYONE);				
-			
-			PlayerPrefs.SetInt("publishAllowed", 1); // store Publish permission as bool in PlayerPrefs
-
 		}
 	}
 	
@@ -554,7 +551,8 @@ public class FacebookController : Prime31.MonoBehaviourGUI
 	{
 		if (isSessionValid() && askPublishPermissions) { // if reauthorization failed due to publish permission
 			askPublishPermissions = false;
-			ProcessPendingRequests();
+			CheckPublishPermissions(); // the posts wait while the permission is not granted
+			if (isPublishAllowed()) ProcessPendingRequests();
 		}
 		else if (onLoginFailed != null) {
 			onLoginFailed(error.message);
@@ -567,7 +565,8 @@ public class FacebookController : Prime31.MonoBehaviourGUI
 
 		if (isSessionValid() && askPublishPermissions) { // if reauthorization succeeded with publish permission
 			askPublishPermissions = false;
-			ProcessPendingRequests();
+			CheckPublishPermissions(); // the posts wait while the permission is not granted
+			if (isPublishAllowed()) ProcessPendingRequests();
 		}
 	}
 	
@@ -575,7 +574,8 @@ public class FacebookController : Prime31.MonoBehaviourGUI
 	{		
 		if (isSessionValid() && askPublishPermissions) { // if reauthorization failed due to publish permission
 			askPublishPermissions = false;
-			ProcessPendingRequests();
+			CheckPublishPermissions(); // the posts wait while the permission is not granted
+			if (isPublishAllowed()) ProcessPendingRequests();
 		}
 		else if (onLoginFailed != null) {
 			onLoginFailed(error.message);
