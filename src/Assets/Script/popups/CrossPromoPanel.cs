@@ -1,4 +1,6 @@
+#if !UNITY_IPHONE
 #define UNITY_ANDROID
+#endif
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
