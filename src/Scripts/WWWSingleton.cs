@@ -30,8 +30,10 @@ public class WWWSingleton : MonoBehaviour {
 		yield return www;
 		if (!string.IsNullOrEmpty(www.error)) {
 			Debug.LogWarning("[WWWSingleton] " + url + " : " + www.error);
+			www.Dispose();
 			www = null;
 		}
 		done(www);
+		if (www != null) www.Dispose();
 	}
 }

@@ -71,7 +71,10 @@ public class SaveUserProgressCommand {
 		PlayerVO player = PlayerModel.Instance.player;
 		LevelModel lm = LevelModel.Instance;
 		int index = lm.level.number - 1;
-		if (!player.stars.ContainsKey(index) || player.stars[index] < lm.stars) player.stars[index] = lm.stars;
+		if (!player.stars.ContainsKey(index) || player.stars[index] < lm.stars) {
+			player.overall_stars += lm.stars - (player.stars.ContainsKey(index) ? player.stars[index] : 0);
+			player.stars[index] = lm.stars;
+		}
 		lm.is_new_highscore = !player.hi_scores.ContainsKey(index) || lm.score > player.hi_scores[index];
 		if (lm.is_new_highscore) player.hi_scores[index] = lm.score;
 		lm.has_advanced_level = levelSuccess && player.max_level == lm.level.number;

@@ -145,7 +145,6 @@ public class ApplicationInitCommand : MonoBehaviour {
         string url;
         string isNewUser = "0";
         if (!PlayerPrefs.HasKey("newUserInited")) {
-            PlayerPrefs.SetInt("newUserInited", 1);
             isNewUser = "1";
         }
         string deviceOS = "Android";
@@ -201,6 +200,7 @@ public class ApplicationInitCommand : MonoBehaviour {
 
     private void OnMergeApiCallSuccess(string data) {
         Debug.Log("[ApplicationInitCommand] [OnMergeApiCallSuccess] data = " + data);
+        _remote_manager_simple.SuccesHandler -= this.OnMergeApiCallSuccess;
 
         JSONObject json = new JSONObject(data);
 
@@ -220,6 +220,7 @@ public class ApplicationInitCommand : MonoBehaviour {
 
     private void OnInitApiCallSuccess(string data) {
         AppConfig.Instance.loginManager.loaderCapsule.currentScore = 30;
+        PlayerPrefs.SetInt("newUserInited", 1);
 
         if (data != null) {
             JSONNode json = JSON.Parse(data);
