@@ -37,6 +37,7 @@ public class Gifts : MonoBehaviour {
 	private bool askButtonInited = false;
 
 	private bool recievedTabActive = false;
+	private GiftVO _accepting_gift;
 
 	void OnEnable(){
 		ClickSender click_sender_r = close_btn.GetComponent<ClickSender>();
@@ -160,6 +161,7 @@ public class Gifts : MonoBehaviour {
 					}
 				}
 			}
+			_gifts_slotes.Clear();
 
 			giftsLinesInited = false;
 		}
@@ -417,6 +419,7 @@ public class Gifts : MonoBehaviour {
 		}
 		
 		PlayerModel.Instance.gifts_pending[cse.id_int].accepted = true;
+		_accepting_gift = PlayerModel.Instance.gifts_pending[cse.id_int];
 		
 		_pop_ups_controller.waiting.FadeInNoBack ();
 		
@@ -435,8 +438,6 @@ public class Gifts : MonoBehaviour {
 		req.successHandler += OnSuccessGiftAccept;
 		req.failHandler += OnFailGiftAccept;
 		_remote_manager.Call(req);
-		
-		FacebookController.Instance.DeleteAppRequest(requestId);
 
 		if(AppConfig.Instance.giftsButton != null){
 			AppConfig.Instance.giftsButton.SetCount();
@@ -461,6 +462,7 @@ public class Gifts : MonoBehaviour {
 
 	private void OnSuccessGiftAccept(object data) {
 
+		FacebookController.Instance.DeleteAppRequest(_accepting_gift.request_id);
 		object serverData = null;
 
 		if(data != null){
@@ -549,7 +551,11 @@ public class Gifts : MonoBehaviour {
 		Debug.LogError("[Gifts] [OnFailGiftAccept] data = " + data);
 
 		AppModel.Instance.SendStats_error("Gifts", "[Gifts] [OnFailGiftAccept] data = " + data);
-
+		_accepting_gift.accepted = false;
+		RefreshGiftsList();
+		if(AppConfig.Instance.giftsButton != null){
+			AppConfig.Instance.giftsButton.SetCount();
+		}
 
 		_pop_ups_controller.waiting.FadeOutNoBack (0.04f, 0.0f);
 	}
@@ -613,6 +619,6 @@ public class Gifts : MonoBehaviour {
 			}
 		}
 
-		return false;
+		return initedGifts.Count != PlayerModel.Instance.gifts_pending.Count;
 	}
 }

@@ -95,6 +95,37 @@ public class FacebookTests
 	}
 
 	[Fact]
+	public void AMapAvatarOffersALifeOnlyOutOfItsCooldown()
+	{
+		FacebookPlayer();
+		LevelPlaceholderAvatar avatar = GameHost.Find("Level 6/avatar(Clone)").GetComponent<LevelPlaceholderAvatar>();
+		TestGame.Click("Level 6/avatar(Clone)");
+		avatar.SetAvatar(new Texture2D(64, 64)); // the friend's photo arrives after the life was sent
+		GameHost.Wait(0.5f);
+		Assert.DoesNotContain("Level 6/avatar(Clone)]", TestGame.Show());
+
+		AppConfig.Instance.giftsCooldowns["life"] = 0; // lives may be sent again at once
+		TestGame.Click("Level 12/avatar(Clone)");
+		Assert.Contains("Level 12/avatar(Clone)] send a life", TestGame.Show());
+	}
+
+	[Fact]
+	public void AGiftArrivingAfterTheReceivedTabWasShownIsListedOnTheNextVisit()
+	{
+		FacebookPlayer();
+		PlayerModel.Instance.player.lives = 3;
+		TestGame.Click("HUD/Gifts");
+		TestGame.Click("gifts(Clone)/Received");
+		Assert.Contains("Accept the gift from Anna", TestGame.Show());
+		Facebook.testAddGift("100003", "Ben", "life");
+		FacebookController.Instance.GetActualGifts();
+		TestGame.Click("gifts(Clone)/Gift");
+		TestGame.Click("gifts(Clone)/Received");
+		GameHost.Wait(1);
+		Assert.Contains("Accept the gift from Ben", TestGame.Show());
+	}
+
+	[Fact]
 	public void AReceivedLifeIsAcceptedOnTheServerThenSentBack()
 	{
 		GameServer server = FacebookPlayer();
@@ -152,6 +183,20 @@ public class FacebookTests
 		GameHost.Wait(1);
 		Assert.Contains("Invite friends", TestGame.Show());
 		Assert.Contains("to%5B0%5D=100005&to%5B1%5D=100006", Requests(() => TestGame.Click("select friends(Clone)/Send")));
+	}
+
+	[Fact]
+	public void AnInviteSlotStillSelectsAfterItsListIsHiddenAndShownAgain()
+	{
+		FacebookPlayer();
+		GameObject go = new GameObject("invite slot");
+		go.AddComponent<ClickSender>();
+		FriendInviteSlot slot = go.AddComponent<FriendInviteSlot>();
+		slot.check_mark_go = new GameObject("check mark");
+		go.SetActive(false);
+		go.SetActive(true);
+		TestGame.Click("invite slot");
+		Assert.True(slot.Is_selected);
 	}
 
 	[Fact]

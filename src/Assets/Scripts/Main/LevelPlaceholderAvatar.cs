@@ -171,7 +171,7 @@ public class LevelPlaceholderAvatar : MonoBehaviour
 		{
 			collider.enabled = true;
 			gift.depth = 9999;
-			if (AppConfig.Instance.GIFT_LIFE_ALLOWED)
+			if (AppConfig.Instance.GIFT_LIFE_ALLOWED && PlayerModel.Instance.CheckGiftCooldown(_user.user_id, AppConfig.Instance.GIFT_LIFE))
 			{
 				NGUITools.SetActive(gift.gameObject, true);
 			}
@@ -199,12 +199,13 @@ public class LevelPlaceholderAvatar : MonoBehaviour
 				yield return loadingImage;
 				if (loadingImage.error == null)
 				{
-					if (loadingImage.texture.width > 10 && loadingImage.texture.height > 10)
+					Texture2D texture = loadingImage.texture;
+					if (texture.width > 10 && texture.height > 10)
 					{
-						if (_user != null) _user.avatar = loadingImage.texture;
-						else PlayerModel.Instance.player.avatar = loadingImage.texture;
+						if (_user != null) _user.avatar = texture;
+						else PlayerModel.Instance.player.avatar = texture;
 						
-						SetAvatar(loadingImage.texture);
+						SetAvatar(texture);
 					}					
 				}
 				else
@@ -232,6 +233,7 @@ public class LevelPlaceholderAvatar : MonoBehaviour
 			if (AppConfig.Instance.GIFT_LIFE_ALLOWED && PlayerModel.Instance.CheckGiftCooldown(_user.user_id, AppConfig.Instance.GIFT_LIFE))
 			{
 				NGUITools.SetActive(gift.gameObject, true);
+				collider.enabled = true;
 			}
 			else
 			{

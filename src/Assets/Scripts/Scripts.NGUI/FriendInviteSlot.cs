@@ -23,7 +23,7 @@ public class FriendInviteSlot : MonoBehaviour
         }
     }
 
-    void Awake()
+    void OnEnable()
     {
         ClickSender cs = gameObject.GetComponent<ClickSender>();
         cs.MouseClick += SelectMe;
@@ -74,9 +74,10 @@ public class FriendInviteSlot : MonoBehaviour
                 yield return loadingImage;
                 if (loadingImage.error == null)
                 {
-                    if (loadingImage.texture.width > 10 && loadingImage.texture.height > 10)
+                    Texture2D texture = loadingImage.texture;
+                    if (texture.width > 10 && texture.height > 10)
                     {
-                        ui_texture.material.mainTexture = loadingImage.texture;
+                        ui_texture.material.mainTexture = texture;
                         int w = ui_texture.material.mainTexture.width;
                         int h = ui_texture.material.mainTexture.height;
                         float minSide = Mathf.Min(w, h);
