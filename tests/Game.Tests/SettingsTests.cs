@@ -117,4 +117,32 @@ public class SettingsTests
 		TestGame.WaitFor(() => GameHost.Find("Level 3") != null);
 		Assert.Null(GameObject.Find("StoryPanel"));
 	}
+
+	[Fact]
+	public void AStoryPictureAskedForWhileAnotherDownloadsKeepsItsOwnImage()
+	{
+		MapTests.ToMap(3);
+		TestGame.Click("Story");
+		TestGame.WaitFor(() => TestGame.Show().Contains("picture 1 of 4: 320x200"), 5);
+		string second = Path.Combine(Application.persistentDataPath, "story_2.png");
+		byte[] two = File.ReadAllBytes(second);
+		File.Delete(Path.Combine(Application.persistentDataPath, "story_1.png"));
+		StoryImg img = GameObject.Find("StoryPanel").GetComponent<StoryPanel>()._imgs[0];
+		img.DownloadImg(1); // downloads again
+		img.DownloadImg(2); // cached: shown at once
+		GameHost.Wait(2);
+		Assert.Equal(two, File.ReadAllBytes(second));
+	}
+
+	[Fact]
+	public void TheStoryOpensAndClosesWhenItsPicturesCannotBeDownloaded()
+	{
+		MapTests.ToMap(3);
+		TestGame.Server.Stop();
+		TestGame.Click("Story");
+		GameHost.Wait(2);
+		Assert.DoesNotContain("Loading...", TestGame.Show());
+		TestGame.Click("Close");
+		TestGame.WaitFor(() => GameObject.Find("StoryPanel") == null, 5);
+	}
 }

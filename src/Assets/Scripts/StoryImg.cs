@@ -52,6 +52,10 @@ public class StoryImg : MonoBehaviour {
 		string _saveImgPath = Path.Combine(_patch, _file_name + ".png");
 		
 		//Create Ui_tex
+		if (ui_texture.material != null) {
+			Destroy(ui_texture.material.mainTexture);
+			Destroy(ui_texture.material);
+		}
 		ui_texture.material = new Material(Shader.Find("Unlit/Transparent Colored"));
 		ui_texture.transform.localPosition = new Vector3(0f, 0f, 2f);
 		ui_texture.transform.localScale = new Vector3(_width, _height, 0f);
@@ -79,6 +83,7 @@ public class StoryImg : MonoBehaviour {
 
 	private IEnumerator LoadImage()
 	{
+		string file_name = _file_name;
         if (!string.IsNullOrEmpty(_imageURL))
         {
             WWW loadingImage = null;
@@ -99,7 +104,10 @@ public class StoryImg : MonoBehaviour {
 					TextureLoadManager.TextureUnwrapper textureUnwrapper = textureLoadManager.CreateTextureUnwrapper(loadingImage);
 					yield return StartCoroutine(textureUnwrapper.WaitForUnwrapCompletion());
 					
-					if (textureUnwrapper.Texture.width > 10 && textureUnwrapper.Texture.height > 10) {
+					if (file_name != _file_name) {
+						// a newer picture was asked for meanwhile: its own download shows and saves it
+					}
+					else if (textureUnwrapper.Texture.width > 10 && textureUnwrapper.Texture.height > 10) {
 						ui_texture.material.mainTexture = textureUnwrapper.Texture;
 						float w = ui_texture.material.mainTexture.width;
 						float h = ui_texture.material.mainTexture.height;
@@ -112,10 +120,12 @@ public class StoryImg : MonoBehaviour {
 					}
 					else {
 						Debug.LogError("StoryImg:: Texture.width=" + textureUnwrapper.Texture.width);
+						OnImgCompleted();
 					}
 				}
 				else {
 					Debug.LogError("StoryImg:: loadingImage.error=" + loadingImage.error);
+					OnImgCompleted();
 				}
 
                 loadingImage.Dispose();
