@@ -153,6 +153,7 @@ public class BonusDaily : MonoBehaviour {
 		
 		ClickSender collect_btn_cs = collect_btn_go.GetComponent<ClickSender>();
 		collect_btn_cs.is_locked = true;
+		close_btn_go.GetComponent<ClickSender>().is_locked = true;
 
 		Vector3 start_point = collect_btn_go.transform.localPosition;
 		start_point.z = -50f;
