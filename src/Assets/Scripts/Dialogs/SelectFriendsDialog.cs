@@ -404,7 +404,7 @@ public class SelectFriendsDialog : MonoBehaviour
 	
 	private void OnSelectAll()
 	{
-		(sendButton as ClickSender).SetLabel(TextUtil.Instance.GetText("btn_sendToAll"), string.Empty);
+		(sendButton as ClickSender).SetLabel(TextUtil.Instance.GetText(_gift_type != string.Empty && _gift_type != "invite" ? "btn_sendToAll" : "btn_inviteAll"), string.Empty);
 		if (this.selectAllCheckbox.isChecked)
 		{
 			this.SelectAll(true);
@@ -443,7 +443,7 @@ public class SelectFriendsDialog : MonoBehaviour
 	{
 		if (this.searchTextTitle != null)
 		{
-			(sendButton as ClickSender).SetLabel(TextUtil.Instance.GetText("btn_sendToAll"), string.Empty);
+			(sendButton as ClickSender).SetLabel(TextUtil.Instance.GetText(_gift_type != string.Empty && _gift_type != "invite" ? "btn_sendToAll" : "btn_inviteAll"), string.Empty);
 			
 			if(_gift_type != string.Empty && _gift_type != "invite")
 			{
@@ -584,7 +584,7 @@ public class SelectFriendsDialog : MonoBehaviour
 		for(int i = 0; i < friendstoShow.Count; i++)
 		{
 			itemAbuffer = friendstoShow[i];
-			swapIndexBTo = UnityEngine.Random.Range(0, friendstoShow.Count-1);
+			swapIndexBTo = UnityEngine.Random.Range(0, friendstoShow.Count);
 			itemBbuffer = friendstoShow[swapIndexBTo];
 			
 			friendstoShow[i] = itemBbuffer;
