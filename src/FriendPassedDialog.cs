@@ -118,11 +118,12 @@ public class FriendPassedDialog : MonoBehaviour
 			{
 				yield return loadingImage;
 				if (loadingImage.error == null) {
-					Debug.LogWarning("loadingImage.texture.width = " + loadingImage.texture.width);
-					if (loadingImage.texture.width > 10 && loadingImage.texture.height > 10)
+					Texture2D texture = loadingImage.texture;
+					Debug.LogWarning("loadingImage.texture.width = " + texture.width);
+					if (texture.width > 10 && texture.height > 10)
 					{
 						avatar.material = null;
-						avatar.mainTexture = loadingImage.texture;
+						avatar.mainTexture = texture;
 						
 						avatar.shader = Shader.Find("Unlit/Transparent Colored");
 						avatar.mainTexture.wrapMode = TextureWrapMode.Clamp;
@@ -130,7 +131,7 @@ public class FriendPassedDialog : MonoBehaviour
 					}
 					else
 					{
-						Debug.Log("[FriendPassedDialog] Avatar:: Texture.width=" + loadingImage.texture.width);
+						Debug.Log("[FriendPassedDialog] Avatar:: Texture.width=" + texture.width);
 					}
 				}
 				else

@@ -67,7 +67,7 @@ public class JeepAnimation : MonoBehaviour {
 		
 		if (currentAnim != null) {
 			NGUITools.SetActive(currentAnim.gameObject, true);
-			NGUITools.AddChild(gameObject, currentAnim.gameObject);
+			currentAnim = NGUITools.AddChild(gameObject, currentAnim.gameObject).GetComponent<GAFBakedMovieClip>();
 		}
 		StartCoroutine(StartAnimation());
 	}

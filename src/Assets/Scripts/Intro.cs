@@ -452,7 +452,7 @@ public class Intro : MonoBehaviour {
 		
 		yield return new WaitForSeconds (1f);
 		
-		for (int nextNum = PlayerModel.Instance.player.max_level + 1; nextNum < levels_json["levels"].list.Count; nextNum ++) {
+		for (int nextNum = PlayerModel.Instance.player.max_level + 1; nextNum <= levels_json["levels"].list.Count; nextNum ++) {
 			if (PlayerModel.Instance.friendsToLevels.ContainsKey (nextNum)) {
 			
 				GameObject levelAvatar = NGUITools.AddChild (levelsContainer.gameObject, levelPlaceHolder_pf);

@@ -106,6 +106,7 @@ public class BuyLife : MonoBehaviour {
 			ClickSender cs = _slots[i].GetComponent<ClickSender>();
 			cs.click_sender_event    = new ClickSenderEvent();
             cs.click_sender_event.id = "" + i;
+			cs.MouseClick -= SlotSelected;
 			cs.MouseClick += SlotSelected;
 			
             if (("" + i) == _selected_slot_id) {

@@ -57,9 +57,9 @@ public class SettingsDialogNew : MonoBehaviour
 		NGUITools.SetActive(this.gameObject, false);
 	}
 		
-	private void OnDisable()
+	private void OnDestroy()
 	{
 		var click_sender = closeButton.GetComponent<ClickSender>();		
-		click_sender.MouseClick += CloseDialog;		
+		click_sender.MouseClick -= CloseDialog;		
 	}
 }

@@ -16,7 +16,7 @@ public class SelectLevel : MonoBehaviour
 
 	void Awake()
 	{
-		UILabel ui_label = label_go.GetComponent<UILabel>();
+		ui_label = label_go.GetComponent<UILabel>();
 	}
 	
 	// Use this for initialization

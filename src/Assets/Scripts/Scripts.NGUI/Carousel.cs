@@ -158,14 +158,14 @@ public class Carousel : MonoBehaviour
         pos.x += diff_x * MOD / _pressed_time;
         if (diff_x > 0 && pos.x >= 0)
         {
-            diff_x = Mathf.FloorToInt(0 - pos.x);
+            diff_x = Mathf.FloorToInt((0 - card.transform.localPosition.x) * _pressed_time / MOD);
         }
         card = carousel_elements[carousel_elements.Count - 1] as GameObject;
         pos = card.transform.localPosition;
         pos.x += diff_x * MOD / _pressed_time;
         if (diff_x < 0 && pos.x <= 0)
         {
-            diff_x = Mathf.FloorToInt(0 - pos.x);
+            diff_x = Mathf.FloorToInt((0 - card.transform.localPosition.x) * _pressed_time / MOD);
         }
 
         for (i = 0; i < carousel_elements.Count; i++)
