@@ -537,6 +537,8 @@ public class FacebookController : Prime31.MonoBehaviourGUI
 		if (!isPublishAllowed()) {
 			askPublishPermissions = true;
 			
+			PlayerPrefs.SetInt("publishAllowed", 0); // granted or not, the permission is stored from the session once Facebook answers
+
 			string[] publishPermissions = { "publish_actions" };
 			FacebookAndroid.reauthorizeWithPublishPermissions(publishPermissions, FacebookSessionDefaultAudience.EVERYONE);				
 		}
