@@ -111,6 +111,7 @@ public class MapTests
 	public void TheExtraTimeBoosterHiddenOnUntimedLevelsIsChargedOnceOnATimedOne()
 	{
 		ToMap(41);
+		TestGame.WaitFor(() => GameHost.Find("Level 40") != null);
 		for (int i = 0; i < 2; i++) {
 			TestGame.Click("Level 40");
 			GameHost.Wait(1);
