@@ -114,10 +114,9 @@ public class AppModel : MonoBehaviour
                 PlayerPrefs.SetInt("map_backgrounds_ready_12_2016", 0);
 
                 string urlToDownload = url + downloadSourceName;
-                string sourceType = downloadSourceType, sourceName = downloadSourceName;
                 try
                 {
-                    WWWSingleton.Instance.RunRequestGetBytes(urlToDownload, delegate (byte[] bytes) { downloadSourceType = sourceType; downloadSourceName = sourceName; SaveBytes(bytes); });
+                    WWWSingleton.Instance.RunRequestGetBytes(urlToDownload, SaveBytesAs(downloadSourceType, downloadSourceName));
                 }
                 catch (System.Exception ex)
                 {
@@ -167,16 +166,21 @@ public class AppModel : MonoBehaviour
         if (!File.Exists(path))
         {
             string urlToDownload = url + downloadSourceName;
-            string sourceType = downloadSourceType, sourceName = downloadSourceName;
             try
             {
-                WWWSingleton.Instance.RunRequestGetBytes(urlToDownload, delegate (byte[] bytes) { downloadSourceType = sourceType; downloadSourceName = sourceName; SaveBytes(bytes); });
+                WWWSingleton.Instance.RunRequestGetBytes(urlToDownload, SaveBytesAs(downloadSourceType, downloadSourceName));
             }
             catch (System.Exception ex)
             {
                 Debug.LogWarning("[AppModel] [GetLevelBackgroundIfNeeded] Error. Image [" + urlToDownload + "] not downloaded. Error message: " + ex.Message);
             }
         }
+    }
+
+    // A download's callback: saves under the folder and name it was started with, though another download started since.
+    System.Action<byte[]> SaveBytesAs(string sourceType, string sourceName)
+    {
+        return delegate (byte[] bytes) { downloadSourceType = sourceType; downloadSourceName = sourceName; SaveBytes(bytes); };
     }
 
     public void SaveBytes(byte[] bytes)
