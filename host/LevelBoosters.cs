@@ -69,7 +69,7 @@ public static partial class Scenes
 		IncidentalBoosterController ibc = Add<IncidentalBoosterController>("incidental booster", table.gameObject);
 		table.i_b_controller_go = ibc.gameObject;
 		GameObject icon = Engine.Prefab("bonus");
-		ibc.ib_icon_pf = icon.AddComponent<IBIcon>();
+		ibc.ib_icon_pf = icon.AddComponent<IncidentalBoosterIcon>();
 		icon.AddComponent<UILabel>().text = "bonus";
 
 		// a friend's help: two more deck cards

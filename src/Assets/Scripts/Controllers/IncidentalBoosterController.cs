@@ -10,7 +10,7 @@ public class IncidentalBoosterController : MonoBehaviour {
 	public delegate void SendEvent(GameEventArgs gea);
 	public event SendEvent IBAction;
 
-	public IBIcon ib_icon_pf;
+	public IncidentalBoosterIcon ib_icon_pf;
 
 	Card _card;
 	GameObject _icon;

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections;
 
-public class IBIcon : MonoBehaviour {
+public class IncidentalBoosterIcon : MonoBehaviour {
 
 	public UISprite ring;
 	public UISprite icon;
