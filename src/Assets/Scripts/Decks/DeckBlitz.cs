@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using SlotBlitz = Slot;
 
 
 public class DeckBlitz : MonoBehaviour {
@@ -24,9 +23,9 @@ public class DeckBlitz : MonoBehaviour {
 	private List<Card> _cards;
 	private int _selected_card_id;
 	private TweenPosition _tp;
-	private SlotBlitz _slot_cs;
-	private SlotBlitz _slot_2_cs;
-	private SlotBlitz _slot_3_cs;
+	private Slot _slot_cs;
+	private Slot _slot_2_cs;
+	private Slot _slot_3_cs;
 	private UILabel _deck_counter_txt;
 	
 	// Use this for initialization
@@ -71,20 +70,20 @@ public class DeckBlitz : MonoBehaviour {
 		_slot_3_opened =false;
 
 		slot_go.transform.localPosition = new Vector3(75f, 0f, 0f);
-		_slot_cs = slot_go.GetComponent<SlotBlitz>();
+		_slot_cs = slot_go.GetComponent<Slot>();
 		_slot_cs.Init(card_cont_pf);
 		_slot_cs.min_depth = dcc_cs.max_depth;
 		_slot_cs.max_depth = dcc_cs.max_depth + 100;
 
 		slot_2_go.transform.localPosition = new Vector3(150f, 0f, 0f);
-		_slot_2_cs = slot_2_go.GetComponent<SlotBlitz>();
+		_slot_2_cs = slot_2_go.GetComponent<Slot>();
 		_slot_2_cs.Init(card_cont_pf);
 		_slot_2_cs.min_depth = dcc_cs.max_depth;
 		_slot_2_cs.max_depth = dcc_cs.max_depth + 100;
 
 
 		slot_3_go.transform.localPosition = new Vector3(225f, 0f, 0f);
-		_slot_3_cs = slot_3_go.GetComponent<SlotBlitz>();
+		_slot_3_cs = slot_3_go.GetComponent<Slot>();
 		_slot_3_cs.Init(card_cont_pf);
 		_slot_3_cs.min_depth = dcc_cs.max_depth;
 		_slot_3_cs.max_depth = dcc_cs.max_depth + 100;
@@ -135,7 +134,7 @@ public class DeckBlitz : MonoBehaviour {
 	} //NextCard
 
 
-	private void NextCardCore(SlotBlitz slot_blitz){
+	private void NextCardCore(Slot slot_blitz){
 		Card c = _cards[_selected_card_id];
 		BoxCollider bc = c.GetComponent<BoxCollider>();
 		bc.enabled = false;
@@ -192,17 +191,17 @@ public class DeckBlitz : MonoBehaviour {
 		return v;
 	}
 	public void AddCardToSlot(Card c){
-		SlotBlitz s = slot_go.GetComponent<SlotBlitz>();
+		Slot s = slot_go.GetComponent<Slot>();
 		s.AddCard(c.getFace(), c.getColor());
 	}
 	public void AddAndMoveCardToSlot(Card c, Vector3 start_position, int slot_id, int card_depth){
-		SlotBlitz s = slot_go.GetComponent<SlotBlitz>();
+		Slot s = slot_go.GetComponent<Slot>();
 		if(slot_id == 2){
-			s = slot_2_go.GetComponent<SlotBlitz>();
+			s = slot_2_go.GetComponent<Slot>();
 		}
 		else if (slot_id == 3)
 		{
-			s = slot_3_go.GetComponent<SlotBlitz>();
+			s = slot_3_go.GetComponent<Slot>();
 		}
 		s.AddCardAndMove(c.getFace(), c.getColor(), start_position, card_depth);
 	}

@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using System;
 using Amf;
-using GameBlitz = Game;
-using TableWithCardsBlitz = TableWithCards;
 
 public class HUDGameBlitz : MonoBehaviour
 {
@@ -344,8 +342,8 @@ public class HUDGameBlitz : MonoBehaviour
 
     private void BoosterActionCore(String booster_name)
     {
-        GameBlitz game_cs = game_go.GetComponent<GameBlitz>();
-        TableWithCardsBlitz table_with_cards_cs = table_with_cards.GetComponent<TableWithCardsBlitz>();
+        Game game_cs = game_go.GetComponent<Game>();
+        TableWithCards table_with_cards_cs = table_with_cards.GetComponent<TableWithCards>();
         List<Card> list_cm;
          
         if (_selected_booster.name == AppConfig.BOOST_VERTICAL_EXPLOSIVES)
@@ -405,8 +403,8 @@ public class HUDGameBlitz : MonoBehaviour
 
     private void ExecuteVikingBoost(GameEventArgs gae)
     {
-        GameBlitz game_cs = game_go.GetComponent<GameBlitz>();
-        TableWithCardsBlitz table_with_cards_cs = table_with_cards.GetComponent<TableWithCardsBlitz>();
+        Game game_cs = game_go.GetComponent<Game>();
+        TableWithCards table_with_cards_cs = table_with_cards.GetComponent<TableWithCards>();
         List<Card> list_cm = table_with_cards_cs.AddExplosivesHorizontal();
         for (int i = 0; i < list_cm.Count; i++)
         {
@@ -417,7 +415,7 @@ public class HUDGameBlitz : MonoBehaviour
 
     private void ExecuteDragonBoost(GameEventArgs gae)
     {
-        GameBlitz game_cs = game_go.GetComponent<GameBlitz>();
+        Game game_cs = game_go.GetComponent<Game>();
         List<Card> list_cm = gae.list_card;
         for (int i = 0; i < list_cm.Count; i++)
         {
