@@ -158,7 +158,7 @@ public class DeckBlitz : MonoBehaviour {
 
 
 	public void TurnHighlight(bool b){
-		NGUITools.SetActive(deck_highlight.gameObject, b);
+		NGUITools.SetActive(deck_highlight, b);
 	}
 
 

@@ -669,7 +669,7 @@ public class HUDGame : MonoBehaviour {
 			OnDemandBooster _booster_dwarf = dwarf.GetComponent<OnDemandBooster>();
 			_booster_dwarf.ShowAction();
 
-			GameObject _dwarf_anim = NGUITools.AddChild(base.gameObject, dwarf_anim_pf);
+			GameObject _dwarf_anim = NGUITools.AddChild(gameObject, dwarf_anim_pf);
 			GAFAnimContainer gaf_anim = _dwarf_anim.GetComponent<GAFAnimContainer>();
 
 			List<Card> striked_cards_cs = new List<Card>();

@@ -354,7 +354,7 @@ public class HUDGameBlitz : MonoBehaviour
             GameObject anim_go = NGUITools.AddChild(gameObject, dragon_anim_pf);
             AnimContainer ac = anim_go.GetComponent<AnimContainer>();
             
-            Vector3 local_scale = anim_go.gameObject.transform.localPosition;
+            Vector3 local_scale = anim_go.transform.localPosition;
             local_scale.z = -2;
             local_scale.x = table_with_cards.transform.localPosition.x + (card_cm.transform.localPosition.x);
             anim_go.transform.localPosition = local_scale;
@@ -374,7 +374,7 @@ public class HUDGameBlitz : MonoBehaviour
             GameObject anim_go = NGUITools.AddChild(gameObject, viking_anim_pf);
             AnimContainer ac = anim_go.GetComponent<AnimContainer>();
 
-            Vector3 local_scale = anim_go.gameObject.transform.localPosition;
+            Vector3 local_scale = anim_go.transform.localPosition;
             local_scale.z = -2;
             local_scale.y = card_cm.transform.localPosition.y - ac.anim.transform.localScale.y;
             anim_go.transform.localPosition = local_scale;
