@@ -121,8 +121,7 @@ public class FerryFriendHelper : MonoBehaviour {
 			try {
 				loadingImage = new WWW(_imageURL);
 			} catch (System.Exception e) {
-				System.Exception err = e;
-				throw err;
+				throw e;
 			}
 			if (loadingImage != null) {
 				yield return loadingImage;

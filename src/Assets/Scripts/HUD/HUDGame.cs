@@ -656,7 +656,6 @@ public class HUDGame : MonoBehaviour {
 			_booster_goblin.ShowAction();
 
 			GameObject _goblin_anim = NGUITools.AddChild(this.gameObject.transform.parent.gameObject, goblin_anim_pf);
-			Vector3 temp_vec = _goblin_anim.gameObject.transform.localPosition;
 			_goblin_anim.transform.localPosition = new Vector3(-470.0f, 350.0f, -12.0f) * AppConfig.Instance.dialogsMulty;
 			
 			GAFAnimContainer gaf_anim = _goblin_anim.GetComponent<GAFAnimContainer>();

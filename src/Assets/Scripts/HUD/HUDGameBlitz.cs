@@ -301,7 +301,6 @@ public class HUDGameBlitz : MonoBehaviour
 
     private void BoosterAction()
     {
-         int quantity = 1;
 		if( _selected_booster.quantity > 0 )
         {
             BoosterActionCore(_selected_booster.name);

@@ -101,7 +101,6 @@ public class TableWithCards : MonoBehaviour {
         float invoke_delay = AppConfig.Instance.Start_single_card_animation_duration;
         if (!_start_animation_finished) {
             float delay = (AppConfig.Instance.Start_table_animation_duration - AppConfig.Instance.Start_single_card_animation_duration) / _tcc_cs.CardsQuantity();
-            int cards_quantity = _tcc_cs.CardsQuantity();
             for (int i = 0; i < _cards_quantity; i++) {
                 if (i == _cards_quantity - 1) {
                     _tcc_cs.GetCard(i).StartAnimation(delay * i, true);
