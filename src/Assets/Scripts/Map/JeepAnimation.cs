@@ -46,7 +46,7 @@ public class JeepAnimation : MonoBehaviour {
 
 	private IEnumerator Init() {
 		yield return new WaitForEndOfFrame();
-		float angle = Mathf.Atan2(fromPosition.y - toPosition.y, fromPosition.x - toPosition.x) * 180f / 3.1415927f;
+		float angle = Mathf.Atan2(fromPosition.y - toPosition.y, fromPosition.x - toPosition.x) * 180f / Mathf.PI;
 		if (angle >= -22.5f && angle < 22.5f) {
 			currentAnim = jeepLeft;
 		} else if (angle >= 22.5f && angle < 22.5f + 45f) {
