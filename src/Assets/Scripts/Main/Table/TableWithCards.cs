@@ -841,14 +841,14 @@ public class TableWithCards : MonoBehaviour {
             }
         }
         int r;
-        int num;
+        int strike_count;
         if(quantity > cand.Count){
-            num = cand.Count;
+            strike_count = cand.Count;
         }else{
-            num = quantity;
+            strike_count = quantity;
         }
-        Card[] tk = new Card[num];
-        for(int i = 0; i < num; i++){
+        Card[] tk = new Card[strike_count];
+        for(int i = 0; i < strike_count; i++){
             r = UnityEngine.Random.Range(0, cand.Count);
             can = cand[r];
             cand.RemoveAt(r);
@@ -876,7 +876,7 @@ public class TableWithCards : MonoBehaviour {
     // check if user played wrong card
     public bool CheckMissedMove(string card_face){
         bool b;
-        bool flag = false;
+        bool missed = false;
         CardOperations co = new CardOperations();
         List<Card> visible_cards = _tcc_cs.VisibleCards();
         for(int i=0; i<visible_cards.Count; i++){
@@ -888,11 +888,11 @@ public class TableWithCards : MonoBehaviour {
                     if (_hud_game.game.IB_Controller != null && _hud_game.game.IB_Controller.I_b_card == visible_cards[i]) {
                         _hud_game.game.IB_Controller.ShakeMe();
                     }
-                    flag = true;
+                    missed = true;
                 }
             }
         }
-        return flag;
+        return missed;
     }
 
     /// <summary>
