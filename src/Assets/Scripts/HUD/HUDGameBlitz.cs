@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using System;
 using Amf;
-using GameBlitz = Game;
-using TableWithCardsBlitz = TableWithCards;
 
 public class HUDGameBlitz : MonoBehaviour
 {
@@ -303,7 +301,6 @@ public class HUDGameBlitz : MonoBehaviour
 
     private void BoosterAction()
     {
-         int quantity = 1;
 		if( _selected_booster.quantity > 0 )
         {
             BoosterActionCore(_selected_booster.name);
@@ -344,8 +341,8 @@ public class HUDGameBlitz : MonoBehaviour
 
     private void BoosterActionCore(String booster_name)
     {
-        GameBlitz game_cs = game_go.GetComponent<GameBlitz>();
-        TableWithCardsBlitz table_with_cards_cs = table_with_cards.GetComponent<TableWithCardsBlitz>();
+        Game game_cs = game_go.GetComponent<Game>();
+        TableWithCards table_with_cards_cs = table_with_cards.GetComponent<TableWithCards>();
         List<Card> list_cm;
          
         if (_selected_booster.name == AppConfig.BOOST_VERTICAL_EXPLOSIVES)
@@ -356,7 +353,7 @@ public class HUDGameBlitz : MonoBehaviour
             GameObject anim_go = NGUITools.AddChild(gameObject, dragon_anim_pf);
             AnimContainer ac = anim_go.GetComponent<AnimContainer>();
             
-            Vector3 local_scale = anim_go.gameObject.transform.localPosition;
+            Vector3 local_scale = anim_go.transform.localPosition;
             local_scale.z = -2;
             local_scale.x = table_with_cards.transform.localPosition.x + (card_cm.transform.localPosition.x);
             anim_go.transform.localPosition = local_scale;
@@ -376,7 +373,7 @@ public class HUDGameBlitz : MonoBehaviour
             GameObject anim_go = NGUITools.AddChild(gameObject, viking_anim_pf);
             AnimContainer ac = anim_go.GetComponent<AnimContainer>();
 
-            Vector3 local_scale = anim_go.gameObject.transform.localPosition;
+            Vector3 local_scale = anim_go.transform.localPosition;
             local_scale.z = -2;
             local_scale.y = card_cm.transform.localPosition.y - ac.anim.transform.localScale.y;
             anim_go.transform.localPosition = local_scale;
@@ -405,8 +402,8 @@ public class HUDGameBlitz : MonoBehaviour
 
     private void ExecuteVikingBoost(GameEventArgs gae)
     {
-        GameBlitz game_cs = game_go.GetComponent<GameBlitz>();
-        TableWithCardsBlitz table_with_cards_cs = table_with_cards.GetComponent<TableWithCardsBlitz>();
+        Game game_cs = game_go.GetComponent<Game>();
+        TableWithCards table_with_cards_cs = table_with_cards.GetComponent<TableWithCards>();
         List<Card> list_cm = table_with_cards_cs.AddExplosivesHorizontal();
         for (int i = 0; i < list_cm.Count; i++)
         {
@@ -417,7 +414,7 @@ public class HUDGameBlitz : MonoBehaviour
 
     private void ExecuteDragonBoost(GameEventArgs gae)
     {
-        GameBlitz game_cs = game_go.GetComponent<GameBlitz>();
+        Game game_cs = game_go.GetComponent<Game>();
         List<Card> list_cm = gae.list_card;
         for (int i = 0; i < list_cm.Count; i++)
         {
