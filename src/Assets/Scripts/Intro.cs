@@ -354,10 +354,10 @@ public class Intro : MonoBehaviour {
 
 	private void EnableNextLevel () {
 		
-		TextAsset two = Resources.Load("levels") as TextAsset;
-		var levels_1 = new JSONObject(two.text);
+		TextAsset levels_text = Resources.Load("levels") as TextAsset;
+		var levels_json = new JSONObject(levels_text.text);
 		
-		foreach(JSONObject level in levels_1["levels"].list) {
+		foreach(JSONObject level in levels_json["levels"].list) {
 			
 			int num = (int)level["num"].n;
 			int area = num/10;
@@ -509,22 +509,22 @@ public class Intro : MonoBehaviour {
 		for (int nextNum = levelNumFrom; nextNum <= levelNumTo; nextNum ++) {
 			
 			LevelPlaceholder lp = ppManager.levels [placeHolderNum];
-			JSONObject aa = (JSONObject)levelsJSON ["levels"].list [nextNum - 1];
+			JSONObject level_json = (JSONObject)levelsJSON ["levels"].list [nextNum - 1];
 			
-			Vector3 pos = new Vector3 ((float)aa ["x"].n, (float)aa ["y"].n, 0f) * mapMulty;	
+			Vector3 pos = new Vector3 ((float)level_json ["x"].n, (float)level_json ["y"].n, 0f) * mapMulty;	
 			pos.z = -1f;
 			
 			lp.transform.parent = levelsContainer;
 			lp.transform.localPosition = pos;
 			
-			if (aa ["t"] != null) {
-				if ((string)aa ["t"].str == "l") {
+			if (level_json ["t"] != null) {
+				if ((string)level_json ["t"].str == "l") {
 					lp.avatarPosition = AvatarPosition.Left;
 				}
-				if ((string)aa ["t"].str == "r") {
+				if ((string)level_json ["t"].str == "r") {
 					lp.avatarPosition = AvatarPosition.Right;
 				}
-				if ((string)aa ["t"].str == "b") {
+				if ((string)level_json ["t"].str == "b") {
 					lp.avatarPosition = AvatarPosition.Bottom;
 				}
 			}
@@ -588,8 +588,8 @@ public class Intro : MonoBehaviour {
 
 		_gates = new Dictionary <string, Gate> ();
 		
-		TextAsset one = Resources.Load("gates") as TextAsset;
-		var gates = new JSONObject(one.text);
+		TextAsset gates_text = Resources.Load("gates") as TextAsset;
+		var gates = new JSONObject(gates_text.text);
 		
 		foreach(JSONObject gate in gates["gates"].list) {
 			
@@ -624,8 +624,8 @@ public class Intro : MonoBehaviour {
 
 	private void CreateChests () {
 		
-		TextAsset one = Resources.Load("chests") as TextAsset;
-		var chests = new JSONObject(one.text);
+		TextAsset chests_text = Resources.Load("chests") as TextAsset;
+		var chests = new JSONObject(chests_text.text);
 		
 		foreach(JSONObject chest in chests["chests"].list) {
 			
