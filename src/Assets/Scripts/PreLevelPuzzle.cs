@@ -748,22 +748,22 @@ public class PreLevelPuzzle : MonoBehaviour {
 	
 	private void OnSuccess(System.Object data) {
 		if(data != null){
-			object to ;
-			to = ((AMFResponse)data).body.Content;
+			object content ;
+			content = ((AMFResponse)data).body.Content;
 			
-			Amf.Amf3Array obj = (Amf.Amf3Array) Amf.Resolver.Resolve(to, new string[] {"lives"});
+			Amf.Amf3Array lives_data = (Amf.Amf3Array) Amf.Resolver.Resolve(content, new string[] {"lives"});
 			
-			if(obj != null) {
-				double a = Math.Floor((double)obj.AssociativeArray["lives"]);
-				PlayerModel.Instance.player.lives = (int) a;
+			if(lives_data != null) {
+				double lives_db = Math.Floor((double)lives_data.AssociativeArray["lives"]);
+				PlayerModel.Instance.player.lives = (int) lives_db;
 			
-				PlayerModel.Instance.player.life_slots = (int)obj.AssociativeArray["lifeSlots"];
+				PlayerModel.Instance.player.life_slots = (int)lives_data.AssociativeArray["lifeSlots"];
 				if(PlayerModel.Instance.player.lives < PlayerModel.Instance.player.life_slots) {
-					double b = (((double)obj.AssociativeArray["lives"] - (int)a) * AppConfig.Instance.LIFE_REFILL_TIME);
-					b = AppConfig.Instance.LIFE_REFILL_TIME-b;
-					b = Math.Round(b);
-					b = ChronoModel.Instance.current_time + b;
-					ChronoModel.Instance.life_refill_time = (int)b;
+					double time_delay = (((double)lives_data.AssociativeArray["lives"] - (int)lives_db) * AppConfig.Instance.LIFE_REFILL_TIME);
+					time_delay = AppConfig.Instance.LIFE_REFILL_TIME-time_delay;
+					time_delay = Math.Round(time_delay);
+					time_delay = ChronoModel.Instance.current_time + time_delay;
+					ChronoModel.Instance.life_refill_time = (int)time_delay;
 				} else {
 					ChronoModel.Instance.life_refill_time = 0;
 				}
