@@ -58,7 +58,7 @@ using System;
 			_direction = 1;
 			_step = 10;
 			
-			bool flag = false;
+			bool shown = false;
 						
 			if (arrow_2_go != null) NGUITools.SetActive(arrow_2_go, false);
 			
@@ -77,7 +77,7 @@ using System;
 				switch(_tut_id)
 				{
 					case -1:
-						flag = true;
+						shown = true;
 						
 						Vector3 pos0 = transform.localPosition;
 						pos0.z = -10f;
@@ -88,7 +88,7 @@ using System;
 					
 				case 1:
 						if(LevelModel.Instance.current_level < 3){
-						flag = true;
+						shown = true;
 						
 					arrow_go.transform.localRotation = Quaternion.Euler(0f, 0f, 0f);
 						arrow_go.transform.localPosition = (new Vector3(0f, 90f + resizeValue, 0f)) * AppConfig.Instance.dialogsMulty;
@@ -119,7 +119,7 @@ using System;
 					case 2:
 
 						if(LevelModel.Instance.current_level < 4){
-						flag = true;
+						shown = true;
 						
 						arrow_go.transform.localRotation = Quaternion.Euler(0f, 0f, 180f);
 						arrow_go.transform.localPosition = (new Vector3(0f, -90f - resizeValue, 0f)) * AppConfig.Instance.dialogsMulty;
@@ -131,7 +131,7 @@ using System;
 					
 					case 3:
 						if(LevelModel.Instance.current_level == 3){
-				flag = true;
+				shown = true;
 						
 						NGUITools.SetActive(arrow_2_go, true);
 						arrow_go.transform.localRotation = Quaternion.Euler(0f, 0f, 180f);
@@ -150,7 +150,7 @@ using System;
 						
 					case 4:
 					if(LevelModel.Instance.current_level == 1){
-					flag = true;
+					shown = true;
 						
 						arrow_go.transform.localRotation = Quaternion.Euler(0f, 0f, 90f);
 						
@@ -166,7 +166,7 @@ using System;
 						
 					case 5:
 					if(LevelModel.Instance.current_level == 4){
-					flag = true;
+					shown = true;
 						
 						arrow_go.transform.localRotation = Quaternion.Euler(0f, 0f, 180f);
 						arrow_go.transform.localPosition = (new Vector3(0f, -100f - resizeValue, 0f)) * AppConfig.Instance.dialogsMulty;
@@ -179,7 +179,7 @@ using System;
 						
 					case 6:
 					if(LevelModel.Instance.current_level == 5){	
-					flag = true;
+					shown = true;
 						
 						
 						arrow_go.transform.localRotation = Quaternion.Euler(0f, 0f, 180f);
@@ -194,7 +194,7 @@ using System;
 						
 					case 11:
 					if(LevelModel.Instance.current_level == 11){	
-					flag = true;
+					shown = true;
 						
 						arrow_go.transform.localRotation = Quaternion.Euler(0f, 0f, 90f);
 						arrow_go.transform.localPosition = (new Vector3(-180f - resizeValue, 0f, 0f)) * AppConfig.Instance.dialogsMulty;
@@ -212,7 +212,7 @@ using System;
 					case 13:
 						
 						if(LevelModel.Instance.current_level == 25){	
-						flag = true;
+						shown = true;
 						
 						
 						arrow_go.transform.localRotation = Quaternion.Euler(0f, 0f, 0f);
@@ -245,7 +245,7 @@ using System;
 					case 14:
 					
 					if(LevelModel.Instance.current_level == 36){	
-					flag = true;
+					shown = true;
 						
 						
 						arrow_go.transform.localRotation = Quaternion.Euler(0f, 0f, 0f);
@@ -278,7 +278,7 @@ using System;
 					case 15:
 					
 					if(LevelModel.Instance.current_level == 41){	
-					flag = true;
+					shown = true;
 						
 						arrow_go.transform.localRotation = Quaternion.Euler(0f, 0f, -90f);		
 						arrow_go.transform.localPosition = new Vector3(50 * AppConfig.Instance.dialogsMulty, -180 * AppConfig.Instance.dialogsMulty, 0); 						
@@ -293,7 +293,7 @@ using System;
 					case 16:
 					
 					if(LevelModel.Instance.current_level == 57){	
-					flag = true;
+					shown = true;
 						
 						arrow_go.transform.localRotation = Quaternion.Euler(0, 0, 90);
 						arrow_go.transform.localPosition = new Vector3(-200 - resizeValue, 0, 0) * AppConfig.Instance.dialogsMulty;
@@ -308,7 +308,7 @@ using System;
 					case 18:
 						if(LevelModel.Instance.current_level == 2 || LevelModel.Instance.current_level == 3){
 					
-						flag = true;
+						shown = true;
 						
 						NGUITools.SetActive(bg_go, false);
 						NGUITools.SetActive(label_go, false);
@@ -325,7 +325,7 @@ using System;
 				
 					case 19:
 						if(LevelModel.Instance.current_level <= 4){
-						flag = true;
+						shown = true;
 						NGUITools.SetActive(bg_go, false);
 						NGUITools.SetActive(label_go, false);
 						
@@ -339,7 +339,7 @@ using System;
 						
 					case 20:
 						if(LevelModel.Instance.current_level == 11){
-						flag = true;
+						shown = true;
 						
 					arrow_go.transform.localRotation = Quaternion.Euler(0f, 0f, 0f);
 						arrow_go.transform.localPosition = (new Vector3(0f, 90f + resizeValue, 0f))* AppConfig.Instance.dialogsMulty;
@@ -352,7 +352,7 @@ using System;
 
 					case 21:
 						if(LevelModel.Instance.current_level == 11){
-						flag = true;
+						shown = true;
 						
 					arrow_go.transform.localRotation = Quaternion.Euler(0f, 0f, 0f);
 						arrow_go.transform.localPosition = (new Vector3(0f, 90f + resizeValue, 0f)) * AppConfig.Instance.dialogsMulty;
@@ -365,7 +365,7 @@ using System;
 					case 22:
 					case 24:
 						if(LevelModel.Instance.current_level == 11){
-						flag = true;
+						shown = true;
 						
 					arrow_go.transform.localRotation = Quaternion.Euler(0f, 0f, 0f);
 						arrow_go.transform.localPosition = (new Vector3(0f, 90f + resizeValue, 0f)) * AppConfig.Instance.dialogsMulty;
@@ -377,7 +377,7 @@ using System;
 						
 					case 23:
 						if(LevelModel.Instance.current_level == 11){
-						flag = true;
+						shown = true;
 						
 						arrow_go.transform.localRotation = Quaternion.Euler(0f, 0f, 180f);
 						arrow_go.transform.localPosition = (new Vector3(0f, -90f - resizeValue, 0f))* AppConfig.Instance.dialogsMulty;
@@ -388,7 +388,7 @@ using System;
 						break;
 				}
 				
-				if(!flag) NGUITools.SetActive(this.gameObject, false);
+				if(!shown) NGUITools.SetActive(this.gameObject, false);
 				
 				pos = arrow_go.transform.localPosition;
 				if(arrow_go.transform.localRotation.z == 0f || arrow_go.transform.localRotation.z == 1f)
