@@ -168,34 +168,34 @@ public class PreLevelTutorialPanelManager : MonoBehaviour
 
     private void Tutorial5Step1Help()
     {
-        iTween component = this.tutorialCircle.gameObject.GetComponent<iTween>();
-        if (component != null)
+        iTween tw = this.tutorialCircle.gameObject.GetComponent<iTween>();
+        if (tw != null)
         {
-            UnityEngine.Object.Destroy(component);
+            UnityEngine.Object.Destroy(tw);
             this.tutorialCircle.transform.localScale = this.tutorial1BoxesSize;
         }
         this.tutorial1BoxesSize = this.tutorialCircle.transform.localScale;
-        Hashtable hashtable = new Hashtable();
-        hashtable.Add("amount", this.tutorialCircle.transform.localScale * 0.5f);
-        hashtable.Add("islocal", true);
-        hashtable.Add("time", 0.5f);
-        iTween.PunchScale(this.tutorialCircle.gameObject, hashtable);
+        Hashtable args = new Hashtable();
+        args.Add("amount", this.tutorialCircle.transform.localScale * 0.5f);
+        args.Add("islocal", true);
+        args.Add("time", 0.5f);
+        iTween.PunchScale(this.tutorialCircle.gameObject, args);
     }
 
     private void Tutorial5Step1HelpBox()
     {
-        iTween component = this.tutorial1Boxes.gameObject.GetComponent<iTween>();
-        if (component != null)
+        iTween tw = this.tutorial1Boxes.gameObject.GetComponent<iTween>();
+        if (tw != null)
         {
-            UnityEngine.Object.Destroy(component);
+            UnityEngine.Object.Destroy(tw);
             this.tutorial1Boxes.transform.localScale = this.tutorial1BoxesSize;
         }
         this.tutorial1BoxesSize = this.tutorial1Boxes.transform.localScale;
-        Hashtable hashtable = new Hashtable();
-        hashtable.Add("amount", this.tutorial1Boxes.transform.localScale * 0.5f);
-        hashtable.Add("islocal", true);
-        hashtable.Add("time", 0.5f);
-        iTween.PunchScale(this.tutorial1Boxes.gameObject, hashtable);
+        Hashtable args = new Hashtable();
+        args.Add("amount", this.tutorial1Boxes.transform.localScale * 0.5f);
+        args.Add("islocal", true);
+        args.Add("time", 0.5f);
+        iTween.PunchScale(this.tutorial1Boxes.gameObject, args);
     }
 
     private IEnumerator Tutorial5Step1Action()
