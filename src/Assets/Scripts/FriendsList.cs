@@ -85,8 +85,8 @@ public class FriendsList : MonoBehaviour {
 					friendSlot.PlayerMode(user, i);
 				}
 			} else if (_random_friends.Count > j) {
-				List<string> list2 = new List<string>(_random_friends.Keys);
-				user = _random_friends[list2[j]];
+				List<string> random_ids = new List<string>(_random_friends.Keys);
+				user = _random_friends[random_ids[j]];
 				friendSlot.InviteMode(user, i);
 				j = j + 1;
 			} else {

@@ -46,11 +46,11 @@ public class Tutorial : MonoBehaviour {
 
         cardContainer.transform.localScale *= 2;
 
-        GameObject c1 = NGUITools.AddChild(cardContainer, cardPrefab);
-        c1.transform.localPosition = new Vector3(0.0f, 0.0f, 0.0f);
-        c1.transform.localRotation = Quaternion.Euler(0.0f, 0.0f, 0.0f);
+        GameObject card_go = NGUITools.AddChild(cardContainer, cardPrefab);
+        card_go.transform.localPosition = new Vector3(0.0f, 0.0f, 0.0f);
+        card_go.transform.localRotation = Quaternion.Euler(0.0f, 0.0f, 0.0f);
 
-        Card temp_card = c1.GetComponent<Card>();
+        Card temp_card = card_go.GetComponent<Card>();
         temp_card.killed = false;
         temp_card.iks = 0.0f;
         temp_card.igrek = 0.0f;
