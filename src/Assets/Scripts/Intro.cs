@@ -197,9 +197,9 @@ public class Intro : MonoBehaviour {
 		assetPic[0] = (Texture2D)Resources.Load("MapBackgrounds/" + suffix + "/map_1", typeof(Texture2D));
 		assetPic[1] = (Texture2D)Resources.Load("MapBackgrounds/" + suffix + "/map_2", typeof(Texture2D));
 
-		map_tex_width = (float)assetPic [0].width;
-		map_tex_height = (float)assetPic [0].height;
-		origin_map_tex_height = (float)assetPic [0].height;
+		map_tex_width = assetPic [0].width;
+		map_tex_height = assetPic [0].height;
+		origin_map_tex_height = assetPic [0].height;
 
 		float corrector = AppConfig.Instance.screenHeight / map_tex_height;
 
@@ -218,7 +218,7 @@ public class Intro : MonoBehaviour {
 		int maxParts = PlayerModel.Instance.player.max_level > 20 ? _parts_quantity : 2;
 		for (int i = 1; i <= maxParts; i ++) {
 
-			AddMapBackground((Texture2D)null, i);
+			AddMapBackground(null, i);
 		}
 
 		mapInited = true;
@@ -461,7 +461,7 @@ public class Intro : MonoBehaviour {
 					_levelsFriends.Add(nextNum, lp);
 				}
 			
-				JSONObject level_avatar_json = (JSONObject)levels_json ["levels"].list [nextNum - 1];
+				JSONObject level_avatar_json = levels_json ["levels"].list [nextNum - 1];
 			
 				Vector3 pos = new Vector3 ((float)level_avatar_json ["x"].n, (float)level_avatar_json ["y"].n, 0f) * mapMulty;	
 				pos.z = -1f;
@@ -470,13 +470,13 @@ public class Intro : MonoBehaviour {
 				lp.transform.localPosition = pos;
 			
 				if (level_avatar_json ["t"] != null) {
-					if ((string)level_avatar_json ["t"].str == "l") {
+					if (level_avatar_json ["t"].str == "l") {
 						lp.avatarPosition = AvatarPosition.Left;
 					}
-					if ((string)level_avatar_json ["t"].str == "r") {
+					if (level_avatar_json ["t"].str == "r") {
 						lp.avatarPosition = AvatarPosition.Right;
 					}
-					if ((string)level_avatar_json ["t"].str == "b") {
+					if (level_avatar_json ["t"].str == "b") {
 						lp.avatarPosition = AvatarPosition.Bottom;
 					}
 				}
@@ -509,7 +509,7 @@ public class Intro : MonoBehaviour {
 		for (int nextNum = levelNumFrom; nextNum <= levelNumTo; nextNum ++) {
 			
 			LevelPlaceholder lp = ppManager.levels [placeHolderNum];
-			JSONObject level_json = (JSONObject)levelsJSON ["levels"].list [nextNum - 1];
+			JSONObject level_json = levelsJSON ["levels"].list [nextNum - 1];
 			
 			Vector3 pos = new Vector3 ((float)level_json ["x"].n, (float)level_json ["y"].n, 0f) * mapMulty;	
 			pos.z = -1f;
@@ -518,13 +518,13 @@ public class Intro : MonoBehaviour {
 			lp.transform.localPosition = pos;
 			
 			if (level_json ["t"] != null) {
-				if ((string)level_json ["t"].str == "l") {
+				if (level_json ["t"].str == "l") {
 					lp.avatarPosition = AvatarPosition.Left;
 				}
-				if ((string)level_json ["t"].str == "r") {
+				if (level_json ["t"].str == "r") {
 					lp.avatarPosition = AvatarPosition.Right;
 				}
-				if ((string)level_json ["t"].str == "b") {
+				if (level_json ["t"].str == "b") {
 					lp.avatarPosition = AvatarPosition.Bottom;
 				}
 			}
@@ -728,7 +728,7 @@ public class Intro : MonoBehaviour {
 	
 	private void OnThrowCoinFinished(UITweener tween)
 	{
-		TweenPosition tp = ((GameObject)tween.gameObject).GetComponent<TweenPosition>();
+		TweenPosition tp = tween.gameObject.GetComponent<TweenPosition>();
 		Vector3 point = tp.gameObject.transform.localPosition;
 
 		int rndDelta = 1;
@@ -768,7 +768,7 @@ public class Intro : MonoBehaviour {
 		
 		GameObject go = null;
 		if(cse != null) {
-			go = (GameObject)cse.clicked_game_object;
+			go = cse.clicked_game_object;
 		} else {
 			if(_coins_award.Count > 0) {
 				go = _coins_award[0];

@@ -32,7 +32,7 @@ public class StoryPanel : MonoBehaviour {
 
 	
 	private void Start () {
-		_fromPos = new Vector3(0.0f + (float)Mathf.RoundToInt( (Screen.width) * AppConfig.Instance.pixelSize ), 0.0f, 0.0f);
+		_fromPos = new Vector3(0.0f + Mathf.RoundToInt( (Screen.width) * AppConfig.Instance.pixelSize ), 0.0f, 0.0f);
 		close_btn_go.GetComponentInChildren<UISprite>().MakePixelPerfect();
 		arrow_left_btn_go.GetComponentInChildren<UISprite>().MakePixelPerfect();
 		arrow_right_btn_go.GetComponentInChildren<UISprite>().MakePixelPerfect();
@@ -54,7 +54,7 @@ public class StoryPanel : MonoBehaviour {
 				
 				Vector3 pos = _labels[i].gameObject.transform.localPosition;
 				
-				pos.y = -(float)Screen.height * 0.5f * AppConfig.Instance.pixelSize + 70.0f * AppConfig.Instance.dialogsMulty;
+				pos.y = -Screen.height * 0.5f * AppConfig.Instance.pixelSize + 70.0f * AppConfig.Instance.dialogsMulty;
 				
 				_labels[i].gameObject.transform.localPosition = pos;
 				_labels[i].lineWidth = Mathf.RoundToInt(Screen.width * AppConfig.Instance.pixelSize * 0.7f);

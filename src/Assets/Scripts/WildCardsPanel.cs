@@ -49,7 +49,7 @@ public class WildCardsPanel : MonoBehaviour
         {
             ItemVO item =  AppModel.Instance.items_library[AppConfig.WILD_CARDS[i]];
 
-            GameObject prefab_card_cont = (GameObject)NGUITools.AddChild(wild_cards_container.gameObject, card_cont_pf);
+            GameObject prefab_card_cont = NGUITools.AddChild(wild_cards_container.gameObject, card_cont_pf);
 
             float x = (-6 + i) * (AppConfig.Instance.card_width * max_scale + 5);
             float max_x = 6 * (AppConfig.Instance.card_width * max_scale + 5);

@@ -104,7 +104,7 @@ public class SelectFriendsDialog : MonoBehaviour
 				description.text = TextUtil.Instance.GetText("info_sendGift");
 			
 			if(sendButton != null)
-				(sendButton as ClickSender).SetLabel(TextUtil.Instance.GetText("btn_sendToAll"), string.Empty);
+				sendButton.SetLabel(TextUtil.Instance.GetText("btn_sendToAll"), string.Empty);
 		}
 		else
 		{
@@ -117,7 +117,7 @@ public class SelectFriendsDialog : MonoBehaviour
 			}
 			
 			if(sendButton != null)
-				(sendButton as ClickSender).SetLabel(TextUtil.Instance.GetText("btn_inviteAll"), string.Empty);		
+				sendButton.SetLabel(TextUtil.Instance.GetText("btn_inviteAll"), string.Empty);		
 		}
 				
 		if(searchText != null)
@@ -209,8 +209,8 @@ public class SelectFriendsDialog : MonoBehaviour
 		if(!gridInited)
 		{
 			gridInited = true;
-			(grid as UIGrid).cellWidth *= AppConfig.Instance.dialogsMulty;
-			(grid as UIGrid).cellHeight *= AppConfig.Instance.dialogsMulty;
+			grid.cellWidth *= AppConfig.Instance.dialogsMulty;
+			grid.cellHeight *= AppConfig.Instance.dialogsMulty;
 		}
 		
 		if(this.friendstoShow.Count > this.maxFriends)
@@ -262,7 +262,7 @@ public class SelectFriendsDialog : MonoBehaviour
 		
 		for (int i = 1; i <= 5; i++)
 		{
-			barPanel.alpha = (float)i / 5.0f;
+			barPanel.alpha = i / 5.0f;
 			yield return new WaitForEndOfFrame();
 		}
 		
@@ -366,7 +366,7 @@ public class SelectFriendsDialog : MonoBehaviour
 		{
 			try
 			{
-				FriendBoxManager[] child = (grid as UIGrid).transform.GetComponentsInChildren<FriendBoxManager>();
+				FriendBoxManager[] child = grid.transform.GetComponentsInChildren<FriendBoxManager>();
 				
 				foreach(FriendBoxManager man in child)
 				{
@@ -404,7 +404,7 @@ public class SelectFriendsDialog : MonoBehaviour
 	
 	private void OnSelectAll()
 	{
-		(sendButton as ClickSender).SetLabel(TextUtil.Instance.GetText(_gift_type != string.Empty && _gift_type != "invite" ? "btn_sendToAll" : "btn_inviteAll"), string.Empty);
+		sendButton.SetLabel(TextUtil.Instance.GetText(_gift_type != string.Empty && _gift_type != "invite" ? "btn_sendToAll" : "btn_inviteAll"), string.Empty);
 		if (this.selectAllCheckbox.isChecked)
 		{
 			this.SelectAll(true);
@@ -443,7 +443,7 @@ public class SelectFriendsDialog : MonoBehaviour
 	{
 		if (this.searchTextTitle != null)
 		{
-			(sendButton as ClickSender).SetLabel(TextUtil.Instance.GetText(_gift_type != string.Empty && _gift_type != "invite" ? "btn_sendToAll" : "btn_inviteAll"), string.Empty);
+			sendButton.SetLabel(TextUtil.Instance.GetText(_gift_type != string.Empty && _gift_type != "invite" ? "btn_sendToAll" : "btn_inviteAll"), string.Empty);
 			
 			if(_gift_type != string.Empty && _gift_type != "invite")
 			{

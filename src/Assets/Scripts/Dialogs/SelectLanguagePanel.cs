@@ -36,7 +36,7 @@ public class SelectLanguagePanel : MonoBehaviour
 			
 			if (go != null)
 			{
-				this._pop_ups_controller = (PopUpsControllerBase)go.gameObject.GetComponent<PopUpsControllerBase>();	
+				this._pop_ups_controller = go.gameObject.GetComponent<PopUpsControllerBase>();	
 			}
 		}
 		

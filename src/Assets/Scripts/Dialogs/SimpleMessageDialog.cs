@@ -28,7 +28,7 @@ public class SimpleMessageDialog : MonoBehaviour
 	{
 		if (this._pop_ups_controller == null && this.pop_ups_controller != null)
 		{
-			this._pop_ups_controller = (PopUpsControllerBase)pop_ups_controller.GetComponent<PopUpsControllerBase>();	
+			this._pop_ups_controller = pop_ups_controller.GetComponent<PopUpsControllerBase>();	
 		}
 		
 		StartCoroutine( this.ShowIE() );		

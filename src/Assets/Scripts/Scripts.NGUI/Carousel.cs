@@ -62,7 +62,7 @@ public class Carousel : MonoBehaviour
                 }
                 for (i = 0; i < carousel_elements.Count; i++)
                 {
-                    GameObject card = carousel_elements[i] as GameObject;
+                    GameObject card = carousel_elements[i];
 
                     Vector3 pos = card.transform.localPosition;
                     pos.x += diff_x;
@@ -85,7 +85,7 @@ public class Carousel : MonoBehaviour
                 }              
                 for (i = 0; i < carousel_elements.Count; i++)
                 {
-                    GameObject card = carousel_elements[i] as GameObject;
+                    GameObject card = carousel_elements[i];
 
                     Vector3 pos = card.transform.localPosition;
                     pos.x += diff_x;
@@ -153,14 +153,14 @@ public class Carousel : MonoBehaviour
 
         const int MOD = 4;
 
-        card = carousel_elements[0] as GameObject;
+        card = carousel_elements[0];
         pos = card.transform.localPosition;
         pos.x += diff_x * MOD / _pressed_time;
         if (diff_x > 0 && pos.x >= 0)
         {
             diff_x = Mathf.FloorToInt((0 - card.transform.localPosition.x) * _pressed_time / MOD);
         }
-        card = carousel_elements[carousel_elements.Count - 1] as GameObject;
+        card = carousel_elements[carousel_elements.Count - 1];
         pos = card.transform.localPosition;
         pos.x += diff_x * MOD / _pressed_time;
         if (diff_x < 0 && pos.x <= 0)
@@ -170,7 +170,7 @@ public class Carousel : MonoBehaviour
 
         for (i = 0; i < carousel_elements.Count; i++)
         {   
-            card = carousel_elements[i] as GameObject;
+            card = carousel_elements[i];
             pos = card.transform.localPosition;
             pos.x += diff_x * MOD / _pressed_time;
                 

@@ -21,7 +21,7 @@ public class Story : MonoBehaviour
 	{
 		_current_img = 1;
 		
-		UILabel label = label_1_go.GetComponent<UILabel>() as UILabel;
+		UILabel label = label_1_go.GetComponent<UILabel>();
 		label.text = TextUtil.Instance.GetText("story_board_" + _current_img);
 		label.MakePixelPerfect();
 		
@@ -114,7 +114,7 @@ public class Story : MonoBehaviour
 	{		
 		storyImage.DownloadImg(_current_img);
 		
-		UILabel label = label_1_go.GetComponent<UILabel>() as UILabel;
+		UILabel label = label_1_go.GetComponent<UILabel>();
 		label.text = TextUtil.Instance.GetText("story_board_" + _current_img);		
 	}
 	
