@@ -64,9 +64,8 @@ public class FriendInviteSlot : MonoBehaviour
             {
                 loadingImage = new WWW(_imageURL);
             }
-            catch (System.Exception ex)
+            catch (System.Exception err)
             {
-                System.Exception err = ex;
                 throw err;
             }
             if (loadingImage != null)

@@ -243,9 +243,8 @@ public class FriendSlot : MonoBehaviour
             {
                 loadingImage = new WWW(_imageURL);
             }
-            catch (System.Exception ex)
+            catch (System.Exception err)
             {
-                System.Exception err = ex;
                 throw err;
             }
             if (loadingImage != null)
