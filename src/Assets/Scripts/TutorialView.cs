@@ -284,7 +284,7 @@ using System;
 						arrow_go.transform.localPosition = new Vector3(50 * AppConfig.Instance.dialogsMulty, -180 * AppConfig.Instance.dialogsMulty, 0); 						
 						NGUITools.SetActive(arrow_2_go, true);						
 						arrow_2_go.transform.localRotation = Quaternion.Euler(0,0,0); 
-						arrow_2_go.transform.localPosition = new Vector3(-Screen.width * AppConfig.Instance.pixelSize + 340f * AppConfig.Instance.dialogsMulty, Screen.height * System.Convert.ToSingle(0.5) * AppConfig.Instance.pixelSize - 260f * AppConfig.Instance.dialogsMulty, 0); 
+						arrow_2_go.transform.localPosition = new Vector3(-Screen.width * AppConfig.Instance.pixelSize + 340f * AppConfig.Instance.dialogsMulty, Screen.height * 0.5f * AppConfig.Instance.pixelSize - 260f * AppConfig.Instance.dialogsMulty, 0); 
 
 						pos = new Vector3(Screen.width * 0.5f * AppConfig.Instance.pixelSize - 300f * AppConfig.Instance.dialogsMulty - 0, 300f * AppConfig.Instance.dialogsMulty, -10);
 						gameObject.transform.localPosition = pos;}
