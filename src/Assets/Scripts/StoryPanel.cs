@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using UnityEngine;
 using System.Collections;
@@ -91,10 +90,10 @@ public class StoryPanel : MonoBehaviour {
 		ShowTransitionIn();
 		
 		if(grid != null){
-			onFinished = (SpringPanel.OnFinished)Delegate.Combine(onFinished, new SpringPanel.OnFinished(OnSnapFinished));
+			onFinished += OnSnapFinished;
 			_centering = grid.GetComponent<UICenterOnChild>();
 			if (_centering != null){
-				_centering.onFinished = (SpringPanel.OnFinished)Delegate.Combine(_centering.onFinished, new SpringPanel.OnFinished(OnCenteringFinished));
+				_centering.onFinished += OnCenteringFinished;
 			}
 		}
 		
@@ -118,9 +117,9 @@ public class StoryPanel : MonoBehaviour {
 	{
 		_imgs = null;
 
-		onFinished = (SpringPanel.OnFinished)Delegate.Remove(onFinished, new SpringPanel.OnFinished(OnSnapFinished));
+		onFinished -= OnSnapFinished;
 		if (_centering != null){
-			_centering.onFinished = (SpringPanel.OnFinished)Delegate.Remove(_centering.onFinished, new SpringPanel.OnFinished(OnCenteringFinished));
+			_centering.onFinished -= OnCenteringFinished;
 			_centering = null;
 		}
 	}
@@ -196,7 +195,7 @@ public class StoryPanel : MonoBehaviour {
 				tw.from = _fromPos;
 				tw.to = new Vector3(0.0f, 0.0f, 0.0f);
 				
-				tw.onFinished = (UITweener.OnFinished)Delegate.Combine(tw.onFinished, new UITweener.OnFinished(OnFinishedTransitionIn));
+				tw.onFinished += OnFinishedTransitionIn;
 				tw.Reset();
 				tw.enabled = true;
 				
@@ -211,7 +210,7 @@ public class StoryPanel : MonoBehaviour {
 		
 		if (tween != null)
 		{
-			tween.onFinished = (UITweener.OnFinished)Delegate.Remove(tween.onFinished, new UITweener.OnFinished(this.OnFinishedTransitionIn));
+			tween.onFinished -= this.OnFinishedTransitionIn;
 		}
 	}
 	
