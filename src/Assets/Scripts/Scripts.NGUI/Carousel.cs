@@ -11,7 +11,7 @@ public class Carousel : MonoBehaviour
     private float _start_x;
     private float _prev_x;
     private float _fin_x;
-    private bool _drag_me, removeDrug;
+    private bool _drag_me, removeDrag;
     private float _pressed_time;
 
     private int _division;
@@ -37,7 +37,7 @@ public class Carousel : MonoBehaviour
     public void AddScroll(int direction)
     {
         _drag_me = true;
-        removeDrug = true;
+        removeDrag = true;
         _pressed_time = 0.5f;
         _prev_x = UICamera.lastTouchPosition.x + (160 * direction * AppConfig.Instance.dialogsMulty);
 
@@ -101,9 +101,9 @@ public class Carousel : MonoBehaviour
                 _prev_x = cur_x;
             }
 
-            if (removeDrug)
+            if (removeDrag)
             {
-                removeDrug = false;
+                removeDrag = false;
                 _drag_me = false;
             }
         }
