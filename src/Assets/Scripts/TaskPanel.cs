@@ -70,9 +70,9 @@ public class TaskPanel : MonoBehaviour {
 			
 			NGUITools.SetActive(_infos[i],true);
 			
-			string[] changly_text_start = new string[]{"" + LevelModel.Instance.level.tasks_values[i]};
+			string[] task_value_text = new string[]{"" + LevelModel.Instance.level.tasks_values[i]};
 			UILabel info_label = _infos[i].GetComponent<UILabel>();
-			info_label.text = TextUtil.Instance.GetText("task_" + LevelModel.Instance.level.tasks[i], changly_text_start);
+			info_label.text = TextUtil.Instance.GetText("task_" + LevelModel.Instance.level.tasks[i], task_value_text);
 			
 			Vector3 pos = _infos[i].transform.localPosition;
 			pos.y = (LevelModel.Instance.level.tasks.Count * 0.5f) * step - i * step - step * 0.5f;
@@ -86,7 +86,7 @@ public class TaskPanel : MonoBehaviour {
 			pos.y = (LevelModel.Instance.level.tasks.Count * 0.5f) * step - i * step - step * 0.5f;
 			temp.transform.localPosition = pos;
 			
-			temp.GetComponent<TaskIcon>().LabelValue(changly_text_start[0]);
+			temp.GetComponent<TaskIcon>().LabelValue(task_value_text[0]);
 
 
             NGUITools.SetActive(_task_bgs[i], true);
