@@ -18,7 +18,6 @@ public class TaskResult : MonoBehaviour {
 		yield return new WaitForEndOfFrame();
 		description.text += " ";
 		description.MakePixelPerfect();
-		Vector3 sss = description.transform.localScale;
 	}
 
 	public void Succes(string label) {
