@@ -210,8 +210,8 @@ public class Login : MonoBehaviour {
 				background.mainTexture = android800;
 				cof = AppConfig.Instance.screenHeight / background.mainTexture.height;
 				//scale for phones with width>aspect*800
-				if(((float)AppConfig.Instance.screenWidth/(float)background.mainTexture.width) > cof) {
-					cof = ((float)AppConfig.Instance.screenWidth/(float)background.mainTexture.width);
+				if((AppConfig.Instance.screenWidth/background.mainTexture.width) > cof) {
+					cof = (AppConfig.Instance.screenWidth/background.mainTexture.width);
 				} 
 				background.transform.localScale = new Vector3(background.mainTexture.width * cof, background.mainTexture.height * cof, 1);
 				break;
@@ -229,7 +229,7 @@ public class Login : MonoBehaviour {
 				if (Screen.height >= 1080) {
 					cof2 = 0.5f;
 				}
-				float scaleWidth = background.mainTexture.width * ((float)Screen.height / (float)background.mainTexture.height);
+				float scaleWidth = background.mainTexture.width * ((float)Screen.height / background.mainTexture.height);
 				background.transform.localScale = new Vector3(scaleWidth, Screen.height, 1) * cof2;
 				break;
 		}

@@ -94,7 +94,7 @@ public partial class TableCardsContainer : MonoBehaviour {
 		cur_card_taken = 0;
 
 		for (i = 0; i < LevelModel.Instance.level.lines - 1; i++) {
-			int el_id = Mathf.FloorToInt((float)UnityEngine.Random.Range(0, rows.Count));
+			int el_id = Mathf.FloorToInt(UnityEngine.Random.Range(0, rows.Count));
 			_cards_in_line.Add(rows[el_id]);
 			rows.RemoveAt(el_id);
 
@@ -103,7 +103,7 @@ public partial class TableCardsContainer : MonoBehaviour {
 			border = new Vector2(cur_card_taken, cur_card_taken);
 
 			for (j = 0; j < amount; j++) {
-				_c1 = NGUITools.AddChild(this.gameObject, _card_cont_pf) as GameObject;
+				_c1 = NGUITools.AddChild(this.gameObject, _card_cont_pf);
 				_c1.transform.localPosition = offScreen;
 				cur_card = _c1.GetComponent<Card>();
 				cur_card.killed = false;
@@ -157,7 +157,7 @@ public partial class TableCardsContainer : MonoBehaviour {
 		border = new Vector2(cur_card_taken, cur_card_taken);
 
 		for (i = 0; i < last_row_size; i++) {
-			_c1 = NGUITools.AddChild(this.gameObject, _card_cont_pf) as GameObject;
+			_c1 = NGUITools.AddChild(this.gameObject, _card_cont_pf);
 			_c1.transform.localPosition = offScreen;
 			cur_card = _c1.GetComponent<Card>();
 			cur_card.AddCardFace(cards_values[cur_card_taken]);
@@ -212,7 +212,7 @@ public partial class TableCardsContainer : MonoBehaviour {
 		}
 
 		int target_card = 0;
-		int target_line = Mathf.FloorToInt((float)UnityEngine.Random.Range(0, selectable_lines.Count));
+		int target_line = Mathf.FloorToInt(UnityEngine.Random.Range(0, selectable_lines.Count));
 		int rand = target_line;
 
 		target_line = selectable_lines[target_line];
@@ -228,7 +228,7 @@ public partial class TableCardsContainer : MonoBehaviour {
 		key_cards.Add(_cards[target_card]);
 
 		target_card = 0;
-		target_line = Mathf.FloorToInt((float)UnityEngine.Random.Range(0, selectable_lines.Count));
+		target_line = Mathf.FloorToInt(UnityEngine.Random.Range(0, selectable_lines.Count));
 		rand = target_line;
 
 		target_line = selectable_lines[target_line];
@@ -313,7 +313,7 @@ public partial class TableCardsContainer : MonoBehaviour {
         var fin_val = line_id;
 
         if (line_id == -1) {
-            fin_val = Mathf.FloorToInt((float)UnityEngine.Random.Range(0, activeLines.Count));
+            fin_val = Mathf.FloorToInt(UnityEngine.Random.Range(0, activeLines.Count));
         }
 		
 		var row = activeLines[fin_val];
