@@ -99,20 +99,20 @@ public class FacebookController : Prime31.MonoBehaviourGUI
 			}
 			
 			for (int i = 0; i < lst.Count; ++i) {
-				var obj2 = lst[i] as Dictionary<string, object>;
+				var friend_data = lst[i] as Dictionary<string, object>;
 				
-				var fr_id = obj2["id"].ToString();
-				var fr_name = obj2["name"].ToString();
+				var fr_id = friend_data["id"].ToString();
+				var fr_name = friend_data["name"].ToString();
 				
 				UserVO fr = new UserVO();
 				fr.is_friend = true;
 				fr.user_id = fr_id;
 				fr.username = fr_name;
 
-				var obj3 = obj2["picture"] as Dictionary<string, object>;				
+				var picture = friend_data["picture"] as Dictionary<string, object>;				
 								
-				var obj4 = obj3["data"] as Dictionary<string, object>;
-				string imgPath = obj4["url"].ToString();
+				var picture_data = picture["data"] as Dictionary<string, object>;
+				string imgPath = picture_data["url"].ToString();
 
 				fr.photo_Path = imgPath;
 
@@ -155,20 +155,20 @@ public class FacebookController : Prime31.MonoBehaviourGUI
 			}
 
 			for (int i = 0; i < lst.Count; ++i) {
-				var obj2 = lst[i] as Dictionary<string, object>;
+				var friend_data = lst[i] as Dictionary<string, object>;
 				
-				var fr_id = obj2["id"].ToString();
-				var fr_name = obj2["name"].ToString();
+				var fr_id = friend_data["id"].ToString();
+				var fr_name = friend_data["name"].ToString();
 				
 				UserVO fr = new UserVO();
 				fr.is_friend = true;
 				fr.user_id = fr_id;
 				fr.username = fr_name;
 
-				var obj3 = obj2["picture"] as Dictionary<string, object>;				
+				var picture = friend_data["picture"] as Dictionary<string, object>;				
 								
-				var obj4 = obj3["data"] as Dictionary<string, object>;
-				string imgPath = obj4["url"].ToString();
+				var picture_data = picture["data"] as Dictionary<string, object>;
+				string imgPath = picture_data["url"].ToString();
 
 				fr.photo_Path = imgPath;
 

@@ -644,7 +644,7 @@ public class Game : MonoBehaviour {
 		TutorialView tv;
 		string message;
 
-        TableCardsContainer tableCardsCollider = null;
+        TableCardsContainer tableCardsContainer = null;
 
 		//player can make matched move
 		if (level13TutorialCounter.ContainsKey("matched_card") == false) {
@@ -680,8 +680,8 @@ public class Game : MonoBehaviour {
         if (level13TutorialCounter.ContainsKey("key_card") == false) {
 			
 			RemoveAllTutorialViews();
-            tableCardsCollider = _table_with_cards_cs.table_cards_container.GetComponent<TableCardsContainer>();
-			List<Card> candidates = tableCardsCollider.VisibleCards();
+            tableCardsContainer = _table_with_cards_cs.table_cards_container.GetComponent<TableCardsContainer>();
+			List<Card> candidates = tableCardsContainer.VisibleCards();
 			Card key = null;
 			for (int i = 0; i < candidates.Count; i++) {
 				if (candidates[i].IsKeyMode()) {
@@ -703,7 +703,7 @@ public class Game : MonoBehaviour {
         //arrow on a time counter
         if (level13TutorialCounter.ContainsKey("time_counter") == false) {
             RemoveAllTutorialViews();
-            tableCardsCollider = _table_with_cards_cs.table_cards_container.GetComponent<TableCardsContainer>();
+            tableCardsContainer = _table_with_cards_cs.table_cards_container.GetComponent<TableCardsContainer>();
             go = NGUITools.AddChild(this.gameObject, tutorial_view_pf);
             _tutorials_views.Add(go);
             tv = go.GetComponent<TutorialView>();
