@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using System;
 using Amf;
-using GameBlitz = Game;
 using TableWithCardsBlitz = TableWithCards;
 
 public class HUDGameBlitz : MonoBehaviour
@@ -344,7 +343,7 @@ public class HUDGameBlitz : MonoBehaviour
 
     private void BoosterActionCore(String booster_name)
     {
-        GameBlitz game_cs = game_go.GetComponent<GameBlitz>();
+        Game game_cs = game_go.GetComponent<Game>();
         TableWithCardsBlitz table_with_cards_cs = table_with_cards.GetComponent<TableWithCardsBlitz>();
         List<Card> list_cm;
          
@@ -405,7 +404,7 @@ public class HUDGameBlitz : MonoBehaviour
 
     private void ExecuteVikingBoost(GameEventArgs gae)
     {
-        GameBlitz game_cs = game_go.GetComponent<GameBlitz>();
+        Game game_cs = game_go.GetComponent<Game>();
         TableWithCardsBlitz table_with_cards_cs = table_with_cards.GetComponent<TableWithCardsBlitz>();
         List<Card> list_cm = table_with_cards_cs.AddExplosivesHorizontal();
         for (int i = 0; i < list_cm.Count; i++)
@@ -417,7 +416,7 @@ public class HUDGameBlitz : MonoBehaviour
 
     private void ExecuteDragonBoost(GameEventArgs gae)
     {
-        GameBlitz game_cs = game_go.GetComponent<GameBlitz>();
+        Game game_cs = game_go.GetComponent<Game>();
         List<Card> list_cm = gae.list_card;
         for (int i = 0; i < list_cm.Count; i++)
         {
