@@ -61,7 +61,7 @@ public class Game : MonoBehaviour {
 
 	RemoteManager _remote_manager;
 
-   	private Dictionary<string, bool> level13TutorialCounter;
+   	private Dictionary<string, bool> blitzTutorialCounter;
 
 	public IncidentalBoosterController IB_Controller {
 		get {
@@ -121,7 +121,7 @@ public class Game : MonoBehaviour {
         _first_round = true;
         _highlight_deck = false;
         _ib_card = null;
-        level13TutorialCounter = new Dictionary<string, bool>();
+        blitzTutorialCounter = new Dictionary<string, bool>();
 
         _undo_moves = 1;
         elf_booster = false;
@@ -647,7 +647,7 @@ public class Game : MonoBehaviour {
         TableCardsContainer tableCardsContainer = null;
 
 		//player can make matched move
-		if (level13TutorialCounter.ContainsKey("matched_card") == false) {
+		if (blitzTutorialCounter.ContainsKey("matched_card") == false) {
 			List<Card> match_cards = _table_with_cards_cs.MatchingCards(_deck_cs.OpenCardsValues()[0]);
 			if (match_cards.Count > 0) {
 				RemoveAllTutorialViews();
@@ -656,13 +656,13 @@ public class Game : MonoBehaviour {
 				tv = go.GetComponent<TutorialView>();
 				message = TextUtil.Instance.GetText("arrow_tut_10_A");
 				tv.DressMe(message, 22, match_cards[0].gameObject);
-				level13TutorialCounter["matched_card"] = true;
+				blitzTutorialCounter["matched_card"] = true;
 				return;
 			}
 		}
 
 		//player cant make matched or joker move by drawing a card from deck
-		if (level13TutorialCounter.ContainsKey("deck") == false) {
+		if (blitzTutorialCounter.ContainsKey("deck") == false) {
 			bool move_possibility = _table_with_cards_cs.CheckMovePossibility(_deck_cs.OpenCardsValues());
 			if (move_possibility == false) {
 				RemoveAllTutorialViews();
@@ -671,13 +671,13 @@ public class Game : MonoBehaviour {
 				tv = go.GetComponent<TutorialView>();
 				message = TextUtil.Instance.GetText("arrow_tut_10_B");
 				tv.DressMe(message, 23, deck);
-				level13TutorialCounter["deck"] = true;
+				blitzTutorialCounter["deck"] = true;
 				return;
 			}
 		}
         
   		//tutorial for key card
-        if (level13TutorialCounter.ContainsKey("key_card") == false) {
+        if (blitzTutorialCounter.ContainsKey("key_card") == false) {
 			
 			RemoveAllTutorialViews();
             tableCardsContainer = _table_with_cards_cs.table_cards_container.GetComponent<TableCardsContainer>();
@@ -695,13 +695,13 @@ public class Game : MonoBehaviour {
 				tv = go.GetComponent<TutorialView>();
 				message = TextUtil.Instance.GetText("arrow_tut_10_D");
 				tv.DressMe(message, 21, key.gameObject);
-				level13TutorialCounter["key_card"] = true;
+				blitzTutorialCounter["key_card"] = true;
 				return;
 			}
         }
 
         //arrow on a time counter
-        if (level13TutorialCounter.ContainsKey("time_counter") == false) {
+        if (blitzTutorialCounter.ContainsKey("time_counter") == false) {
             RemoveAllTutorialViews();
             tableCardsContainer = _table_with_cards_cs.table_cards_container.GetComponent<TableCardsContainer>();
             go = NGUITools.AddChild(this.gameObject, tutorial_view_pf);
@@ -709,7 +709,7 @@ public class Game : MonoBehaviour {
             tv = go.GetComponent<TutorialView>();
             message = TextUtil.Instance.GetText("arrow_tut_10_E");
             tv.DressMe(message, 24, level_time);
-            level13TutorialCounter["time_counter"] = true;
+            blitzTutorialCounter["time_counter"] = true;
             return;
         }
 
