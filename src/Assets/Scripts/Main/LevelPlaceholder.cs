@@ -40,7 +40,7 @@ public class LevelPlaceholder : MonoBehaviour
 		
 		ui_texture = null;
 		
-		UIDragObjectNoLate drag = base.gameObject.GetComponent<UIDragObjectNoLate>();
+		UIDragObjectNoLate drag = gameObject.GetComponent<UIDragObjectNoLate>();
 		drag.enabled = false;
 	}
 
@@ -57,7 +57,7 @@ public class LevelPlaceholder : MonoBehaviour
 		
 		yield return new WaitForEndOfFrame();
 		
-		BoxCollider bx = base.gameObject.GetComponent<BoxCollider>();
+		BoxCollider bx = gameObject.GetComponent<BoxCollider>();
 		bx.size *= AppConfig.Instance.dialogsMulty;
 		
 		reInited = true;
@@ -70,12 +70,12 @@ public class LevelPlaceholder : MonoBehaviour
 			{
 				yield return new WaitForEndOfFrame();
 				
-				arrow_go = NGUITools.AddChild(base.gameObject, arrow);
+				arrow_go = NGUITools.AddChild(gameObject, arrow);
 				
 				arrow_go.transform.localPosition = new Vector3(0, 100 * AppConfig.Instance.dialogsMulty, 0);
 				
 				TutorialView tutManager = arrow_go.GetComponent<TutorialView>();
-				tutManager.DressMe(TextUtil.Instance.GetText("Tutorial.Text.Touch"), -1, base.gameObject, base.gameObject);
+				tutManager.DressMe(TextUtil.Instance.GetText("Tutorial.Text.Touch"), -1, gameObject, gameObject);
 
 				NGUITools.SetActive(arrow_go, true);
 			}
@@ -102,7 +102,7 @@ public class LevelPlaceholder : MonoBehaviour
 	public void Hide()
 	{
 		_mode = "hide";
-		NGUITools.SetActive(base.gameObject, false);
+		NGUITools.SetActive(gameObject, false);
 	}
 	
 	public void LookNew()
@@ -112,7 +112,7 @@ public class LevelPlaceholder : MonoBehaviour
 		
 		if (placeholderAnimation != null)
 		{
-			currLevelAnim = NGUITools.AddChild(base.gameObject, placeholderAnimation);
+			currLevelAnim = NGUITools.AddChild(gameObject, placeholderAnimation);
 			UISprite anim_sprite = currLevelAnim.GetComponent<UISprite>();
 			if (anim_sprite != null) anim_sprite.MakePixelPerfect();
 			currLevelAnim.transform.localScale *= 0.9f;
@@ -157,7 +157,7 @@ public class LevelPlaceholder : MonoBehaviour
 		}
 		if (user != null)
 		{
-			GameObject avatarP = NGUITools.AddChild(base.gameObject, avatarPlaceholder);
+			GameObject avatarP = NGUITools.AddChild(gameObject, avatarPlaceholder);
 			LevelPlaceholderAvatar avatarScript = avatarP.GetComponent<LevelPlaceholderAvatar>();
 			avatarScript.levelPlaceholder = this;
 			avatarScript.Init(photo_path, user);

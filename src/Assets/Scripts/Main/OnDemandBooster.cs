@@ -45,7 +45,7 @@ public class OnDemandBooster : MonoBehaviour
 	
 	void Start()
 	{
-		ClickSender cs = base.gameObject.GetComponent<ClickSender>();
+		ClickSender cs = gameObject.GetComponent<ClickSender>();
 		cs.MouseHold += OnMouseHold;
 	}
 	
@@ -57,7 +57,7 @@ public class OnDemandBooster : MonoBehaviour
 		scaleAnim.Add("islocal", true);
 		scaleAnim.Add("easetype", iTween.EaseType.easeInOutCirc);
 		scaleAnim.Add("oncomplete", "ZoomFinished");
-		scaleAnim.Add("oncompletetarget", base.gameObject);
+		scaleAnim.Add("oncompletetarget", gameObject);
 		
 		iTween.ScaleTo(icon.gameObject, scaleAnim);
 		
@@ -113,7 +113,7 @@ public class OnDemandBooster : MonoBehaviour
 	{
 		if (_tip_go == null)
 		{
-			_tip_go = NGUITools.AddChild(base.gameObject, tip_pf);
+			_tip_go = NGUITools.AddChild(gameObject, tip_pf);
 			TipPrice tip = _tip_go.GetComponent<TipPrice>();
 			ItemVO item = AppModel.Instance.items_library[_item_name];
 			string title = TextUtil.Instance.GetText("booster_" + item.name);

@@ -23,7 +23,7 @@ public class PermanentBooster : MonoBehaviour
 		NGUITools.SetActive(dollar, false);
 		NGUITools.SetActive(booster.gameObject, true);
 		TweenColor.Begin(booster.gameObject, 0.01f, new Color(0.4f, 0.4f, 0.4f));
-		ClickSender cs = base.gameObject.GetComponent<ClickSender>();
+		ClickSender cs = gameObject.GetComponent<ClickSender>();
 		
 
 		cs.is_locked = false;
@@ -39,7 +39,7 @@ public class PermanentBooster : MonoBehaviour
 		NGUITools.SetActive(dollar, true);
 		NGUITools.SetActive(booster.gameObject, true);
 		TweenColor.Begin(booster.gameObject, 0.01f, Color.gray);
-		ClickSender cs = base.gameObject.GetComponent<ClickSender>();
+		ClickSender cs = gameObject.GetComponent<ClickSender>();
 		
 		cs.is_locked = false;
 		cs.click_sender_event.action = "panel";
@@ -54,7 +54,7 @@ public class PermanentBooster : MonoBehaviour
 		NGUITools.SetActive(dollar, false);
 		NGUITools.SetActive(booster.gameObject, true);
 		TweenColor.Begin(booster.gameObject, 0.01f, Color.white);
-		ClickSender cs = base.gameObject.GetComponent<ClickSender>();
+		ClickSender cs = gameObject.GetComponent<ClickSender>();
 		
 		cs.is_locked = false;
 		cs.click_sender_event.action = "panel";
@@ -67,7 +67,7 @@ public class PermanentBooster : MonoBehaviour
 	{
 		if (_tip_go == null)
 		{
-			_tip_go = NGUITools.AddChild(base.gameObject, tip_pf);
+			_tip_go = NGUITools.AddChild(gameObject, tip_pf);
 			Tip tip = _tip_go.GetComponent<Tip>();
 			string text = TextUtil.Instance.GetText("text_unlock", new string[]{"" + _unlock_level});
 			tip.DressMe(text, new Vector3(0, 35, 0));
