@@ -16,16 +16,16 @@ public class ConnectionProblemPanel : MonoBehaviour {
 			title.text       = TextUtil.Instance.GetText("connection_problem_title");
 			description.text = TextUtil.Instance.GetText("connection_problem_description");
 			
-			ClickSender cs_close   = reload_btn.GetComponent<ClickSender>();
-			cs_close.SetLabel(TextUtil.Instance.GetText("btn_reload"), string.Empty);
-			cs_close.MouseClick   += Reload;
+			ClickSender cs_reload   = reload_btn.GetComponent<ClickSender>();
+			cs_reload.SetLabel(TextUtil.Instance.GetText("btn_reload"), string.Empty);
+			cs_reload.MouseClick   += Reload;
 		} else {
 			title.text            = "Connection Problem";
 			description.text      = "There was a problem connecting.";
 			
-			ClickSender cs_close   = reload_btn.GetComponent<ClickSender>();
-			cs_close.SetLabel("Reload", string.Empty);
-			cs_close.MouseClick   += Reload;
+			ClickSender cs_reload   = reload_btn.GetComponent<ClickSender>();
+			cs_reload.SetLabel("Reload", string.Empty);
+			cs_reload.MouseClick   += Reload;
 		}
 		close_btn.GetComponent<ClickSender>().MouseClick += CloseMe;
 	}

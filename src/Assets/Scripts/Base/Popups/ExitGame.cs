@@ -25,9 +25,9 @@ public class ExitGame : MonoBehaviour {
 		ClickSender cs_close = close_btn.GetComponent<ClickSender>();
 		cs_close.MouseClick += CloseMe;
 		
-		ClickSender cs_buy = exit_btn.GetComponent<ClickSender>();
-		cs_buy.SetLabel(TextUtil.Instance.GetText("btn_exitNow"), string.Empty);
-		cs_buy.MouseClick += EndGame;
+		ClickSender cs_exit = exit_btn.GetComponent<ClickSender>();
+		cs_exit.SetLabel(TextUtil.Instance.GetText("btn_exitNow"), string.Empty);
+		cs_exit.MouseClick += EndGame;
 	}
 	
 	private void Show() {
