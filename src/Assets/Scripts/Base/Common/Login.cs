@@ -101,7 +101,7 @@ public class Login : MonoBehaviour {
 		SetBackground();
 		PrepareFontsForResolution();
 		yield return new WaitForEndOfFrame();
-		((Component)this).transform.localPosition = new Vector3(0f, 55f, -5f) * AppConfig.Instance.dialogsMulty;
+		transform.localPosition = new Vector3(0f, 55f, -5f) * AppConfig.Instance.dialogsMulty;
 	}
 	
 	private void RegisterAsGuest(ClickSenderEvent cse = null) {
