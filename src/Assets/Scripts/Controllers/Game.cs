@@ -61,7 +61,7 @@ public class Game : MonoBehaviour {
 
 	RemoteManager _remote_manager;
 
-   	private Dictionary<string, bool> level13TutorialCounter;
+   	private Dictionary<string, bool> blitzTutorialCounter;
 
 	public IncidentalBoosterController IB_Controller {
 		get {
@@ -121,7 +121,7 @@ public class Game : MonoBehaviour {
         _first_round = true;
         _highlight_deck = false;
         _ib_card = null;
-        level13TutorialCounter = new Dictionary<string, bool>();
+        blitzTutorialCounter = new Dictionary<string, bool>();
 
         _undo_moves = 1;
         elf_booster = false;
@@ -644,10 +644,10 @@ public class Game : MonoBehaviour {
 		TutorialView tv;
 		string message;
 
-        TableCardsContainer tableCardsCollider = null;
+        TableCardsContainer tableCardsContainer = null;
 
 		//player can make matched move
-		if (level13TutorialCounter.ContainsKey("matched_card") == false) {
+		if (blitzTutorialCounter.ContainsKey("matched_card") == false) {
 			List<Card> match_cards = _table_with_cards_cs.MatchingCards(_deck_cs.OpenCardsValues()[0]);
 			if (match_cards.Count > 0) {
 				RemoveAllTutorialViews();
@@ -656,13 +656,13 @@ public class Game : MonoBehaviour {
 				tv = go.GetComponent<TutorialView>();
 				message = TextUtil.Instance.GetText("arrow_tut_10_A");
 				tv.DressMe(message, 22, match_cards[0].gameObject);
-				level13TutorialCounter["matched_card"] = true;
+				blitzTutorialCounter["matched_card"] = true;
 				return;
 			}
 		}
 
 		//player cant make matched or joker move by drawing a card from deck
-		if (level13TutorialCounter.ContainsKey("deck") == false) {
+		if (blitzTutorialCounter.ContainsKey("deck") == false) {
 			bool move_possibility = _table_with_cards_cs.CheckMovePossibility(_deck_cs.OpenCardsValues());
 			if (move_possibility == false) {
 				RemoveAllTutorialViews();
@@ -671,17 +671,17 @@ public class Game : MonoBehaviour {
 				tv = go.GetComponent<TutorialView>();
 				message = TextUtil.Instance.GetText("arrow_tut_10_B");
 				tv.DressMe(message, 23, deck);
-				level13TutorialCounter["deck"] = true;
+				blitzTutorialCounter["deck"] = true;
 				return;
 			}
 		}
         
   		//tutorial for key card
-        if (level13TutorialCounter.ContainsKey("key_card") == false) {
+        if (blitzTutorialCounter.ContainsKey("key_card") == false) {
 			
 			RemoveAllTutorialViews();
-            tableCardsCollider = _table_with_cards_cs.table_cards_container.GetComponent<TableCardsContainer>();
-			List<Card> candidates = tableCardsCollider.VisibleCards();
+            tableCardsContainer = _table_with_cards_cs.table_cards_container.GetComponent<TableCardsContainer>();
+			List<Card> candidates = tableCardsContainer.VisibleCards();
 			Card key = null;
 			for (int i = 0; i < candidates.Count; i++) {
 				if (candidates[i].IsKeyMode()) {
@@ -695,21 +695,21 @@ public class Game : MonoBehaviour {
 				tv = go.GetComponent<TutorialView>();
 				message = TextUtil.Instance.GetText("arrow_tut_10_D");
 				tv.DressMe(message, 21, key.gameObject);
-				level13TutorialCounter["key_card"] = true;
+				blitzTutorialCounter["key_card"] = true;
 				return;
 			}
         }
 
         //arrow on a time counter
-        if (level13TutorialCounter.ContainsKey("time_counter") == false) {
+        if (blitzTutorialCounter.ContainsKey("time_counter") == false) {
             RemoveAllTutorialViews();
-            tableCardsCollider = _table_with_cards_cs.table_cards_container.GetComponent<TableCardsContainer>();
+            tableCardsContainer = _table_with_cards_cs.table_cards_container.GetComponent<TableCardsContainer>();
             go = NGUITools.AddChild(this.gameObject, tutorial_view_pf);
             _tutorials_views.Add(go);
             tv = go.GetComponent<TutorialView>();
             message = TextUtil.Instance.GetText("arrow_tut_10_E");
             tv.DressMe(message, 24, level_time);
-            level13TutorialCounter["time_counter"] = true;
+            blitzTutorialCounter["time_counter"] = true;
             return;
         }
 
