@@ -50,7 +50,7 @@ public class FreeCoinsManager : MonoBehaviour
 		
 		lastTimerUpdate = Time.time;
 		
-		float val = (float)AppConfig.currentFreeCoinsTimer;
+		float val = AppConfig.currentFreeCoinsTimer;
 		int min = (int)val/60;
 		int sec = (int)val-(min*60);
 		

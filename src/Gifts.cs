@@ -43,16 +43,16 @@ public class Gifts : MonoBehaviour {
 		ClickSender click_sender_r = close_btn.GetComponent<ClickSender>();
 		click_sender_r.MouseClick += CloseMe;
 		click_sender_r = gift_btn_go.GetComponent<ClickSender>();
-        (click_sender_r as ClickSender).SetLabel(TextUtil.Instance.GetText("btn_gift"), string.Empty);
+        click_sender_r.SetLabel(TextUtil.Instance.GetText("btn_gift"), string.Empty);
 		click_sender_r.MouseClick += ShowGift;
 		click_sender_r = received_btn_go.GetComponent<ClickSender>();
-        (click_sender_r as ClickSender).SetLabel(TextUtil.Instance.GetText("btn_recieved"), string.Empty);
+        click_sender_r.SetLabel(TextUtil.Instance.GetText("btn_recieved"), string.Empty);
 		click_sender_r.MouseClick += ShowReceived;
 		click_sender_r = send_life_go.GetComponent<ClickSender>();
-		(click_sender_r as ClickSender).click_sender_event.id = AppConfig.Instance.GIFT_LIFE;
-		(click_sender_r as ClickSender).click_sender_event.panel_id = "invite";
+		click_sender_r.click_sender_event.id = AppConfig.Instance.GIFT_LIFE;
+		click_sender_r.click_sender_event.panel_id = "invite";
 		click_sender_r.MouseClick += SendGift;
-        (click_sender_r as ClickSender).SetLabel(TextUtil.Instance.GetText("btn_send"), string.Empty);
+        click_sender_r.SetLabel(TextUtil.Instance.GetText("btn_send"), string.Empty);
 	}
 
 
@@ -247,7 +247,7 @@ public class Gifts : MonoBehaviour {
 		}
 		
 		for (int i = 0; i < PlayerModel.Instance.gifts_pending.Count; i++) {
-			GameObject gift_slot_go = NGUITools.AddChild(grid.gameObject, gift_slot_pf) as GameObject;
+			GameObject gift_slot_go = NGUITools.AddChild(grid.gameObject, gift_slot_pf);
 			GiftVO gift = PlayerModel.Instance.gifts_pending[i];
 
 			gift.label = gift.label.ToLower();

@@ -54,9 +54,9 @@ public class BonusDaily : MonoBehaviour {
 		
 		for(int i = 1; i < 6; ++i)
 		{
-			DailyBonusSlot slot_script = (DailyBonusSlot)_slotes[i - 1].GetComponent<DailyBonusSlot>();
+			DailyBonusSlot slot_script = _slotes[i - 1].GetComponent<DailyBonusSlot>();
 			
-			UILabel label_3_txt = (UILabel)slot_script.label_3_txt_go.GetComponent<UILabel>();
+			UILabel label_3_txt = slot_script.label_3_txt_go.GetComponent<UILabel>();
 			label_3_txt.text = "" + (AppConfig.Instance.DAY_COINS_BONUS * i);
 			
 			if(i > _consecutive_days)
@@ -80,7 +80,7 @@ public class BonusDaily : MonoBehaviour {
 	{
 		if(_pop_ups_controller == null)
 		{
-			_pop_ups_controller = (PopUpsControllerBase)pop_ups_controller_go.GetComponent<PopUpsControllerBase>();
+			_pop_ups_controller = pop_ups_controller_go.GetComponent<PopUpsControllerBase>();
 		}
 
 		StartCoroutine(ShowIE());
