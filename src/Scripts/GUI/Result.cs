@@ -388,12 +388,12 @@ public class Result : MonoBehaviour {
 		}
 		
 		bool hasNewLevel = LevelModel.Instance.has_advanced_level;
-		int num = PlayerModel.Instance.player.max_level;
+		int maxLevel = PlayerModel.Instance.player.max_level;
 
 		if(PlayerModel.Instance.friends != null) {
 			foreach(KeyValuePair<string, UserVO> temp_vo in PlayerModel.Instance.friends) {
 				
-				if(hasNewLevel && num == temp_vo.Value.max_level + 1) {
+				if(hasNewLevel && maxLevel == temp_vo.Value.max_level + 1) {
 					ClickSenderEvent temp_cse = new ClickSenderEvent();
 					
 					temp_cse.panel_id = "friendpassed";
