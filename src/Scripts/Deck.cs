@@ -647,18 +647,18 @@ public class Deck : MonoBehaviour {
 
         if (move_type == "deck") {
 			_selected_card_id += 1;
-			Card go_obj = null;
+			Card card = null;
 			BoxCollider c_box = null;
 			if (_selected_card_id > 0) {
-				go_obj = _cards[_selected_card_id - 1];
-				c_box = go_obj.GetComponent<BoxCollider>();
+				card = _cards[_selected_card_id - 1];
+				c_box = card.GetComponent<BoxCollider>();
 				c_box.enabled = false;
 			}
 			_deck_counter_txt.text = "" + (_selected_card_id + 1);
 			if (_selected_card_id > -1) {
-				go_obj = _cards[_selected_card_id];
-				NGUITools.SetActive(go_obj.gameObject, true);
-				c_box = go_obj.GetComponent<BoxCollider>();
+				card = _cards[_selected_card_id];
+				NGUITools.SetActive(card.gameObject, true);
+				c_box = card.GetComponent<BoxCollider>();
 				c_box.enabled = true;
 			}
 			slot_1.UndoMove();
