@@ -1,4 +1,4 @@
-// The scene table: for each scene the root objects, their components and the references and values the jobs need;
+// The scene table: for each scene the root objects, their components and the references and values the game needs;
 // the engine fills every other reference with a blank placeholder.
 using UnityEngine;
 

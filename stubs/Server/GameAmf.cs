@@ -168,7 +168,7 @@ namespace GameServerStandIn
 			return Dense(u.Gifts.Select(g => (object)Obj("label", g.Key, "quantity", g.Value.Quantity, "timestamp", g.Value.Timestamp)));
 		}
 
-		// A1: everything the game loads at start; the levels of every owned area (the game keeps the ones it lacks).
+		// Everything the game loads at start; the levels of every owned area (the game keeps the ones it lacks).
 		Amf3Object InitGame(User u, string lang, double now)
 		{
 			Amf3Object r = new Amf3Object();
@@ -198,7 +198,7 @@ namespace GameServerStandIn
 			return cost;
 		}
 
-		// A4/A5: the price is taken (a failure when the player cannot pay); permanent boosters and powerups are kept.
+		// The price is taken (a failure when the player cannot pay); permanent boosters and powerups are kept.
 		Amf3Object Purchase(User u, Dictionary<string, int> items)
 		{
 			int cost = Cost(items);
@@ -208,7 +208,7 @@ namespace GameServerStandIn
 			return Obj("cash", u.Cash, "coins", u.Cash, "items", Dense(items.Keys.Select(k => (object)ItemObject(GameData.Item(k), u))));
 		}
 
-		// A7: the next area, when the last level of the owned ones is done.
+		// The next area, when the last level of the owned ones is done.
 		Amf3Object ClaimArea(User u, int area)
 		{
 			int last = u.OwnedAreas * GameData.LevelsPerArea;
@@ -243,7 +243,7 @@ namespace GameServerStandIn
 				"advanced", advanced, "goldWon", gold, "treasureWon", treasureWon, "treasureCoins", treasure);
 		}
 
-		// A9: a received life gift: one life more, at most gift_life_qty per cooldown.
+		// A received life gift: one life more, at most gift_life_qty per cooldown.
 		Amf3Object AcceptGift(User u, string label, double now)
 		{
 			label = (label ?? string.Empty).ToLowerInvariant();

@@ -179,7 +179,7 @@ namespace GameServerStandIn
 			return Text(GameData.Json(new Dictionary<string, string> { { "error", message } }));
 		}
 
-		// R2/R3: the init handshake (guest or Facebook); every scalar as a JSON string.
+		// The init handshake (guest or Facebook); every scalar as a JSON string.
 		byte[] Init(Dictionary<string, string> a, bool fb, ref int status)
 		{
 			string hash = a.GetValueOrDefault("hash");
@@ -210,7 +210,7 @@ namespace GameServerStandIn
 			return Text(GameData.Json(r));
 		}
 
-		// R4: the guest's progress goes to the Facebook account.
+		// The guest's progress goes to the Facebook account.
 		byte[] Merge(Dictionary<string, string> a, ref int status)
 		{
 			string uid = a.GetValueOrDefault("uid"), token = a.GetValueOrDefault("token"), device = a.GetValueOrDefault("device_id");
@@ -253,7 +253,7 @@ namespace GameServerStandIn
 			return Text("<?xml version=\"1.0\"?><response><status>1</status><package>" + package + "</package><cash>" + u.Cash + "</cash></response>");
 		}
 
-		// R7: stats events are checked, counted by type and dropped (the last ones are kept for a look).
+		// Stats events are checked, counted by type and dropped (the last ones are kept for a look).
 		byte[] Stats(Dictionary<string, string> f, ref int status)
 		{
 			string uid = f.GetValueOrDefault("userId");
@@ -270,7 +270,7 @@ namespace GameServerStandIn
 			return Text("ok");
 		}
 
-		// R8: blank JPEG pictures of the names the game asks for.
+		// Blank JPEG pictures of the names the game asks for.
 		byte[] Resource(string folder, string file, ref int status, ref string type)
 		{
 			int n;
