@@ -91,7 +91,7 @@ namespace Amf
 			case 0x0B: {
 				double ms = ReadDouble();
 				ReadInt16();
-				return Epoch.AddMilliseconds(ms);
+				return DateTime.UnixEpoch.AddMilliseconds(ms);
 			}
 			case 0x0C: case 0x0F: return Encoding.UTF8.GetString(ReadBytes(ReadInt32()));
 			case 0x10: {
@@ -105,8 +105,6 @@ namespace Amf
 			default: throw new NotSupportedException("AMF0: marker " + marker);
 			}
 		}
-
-		private static readonly DateTime Epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 
 		private Amf3Object ReadAmf0Object(Amf3Object o)
 		{
@@ -163,7 +161,7 @@ namespace Amf
 			case 0x08: {
 				h = ReadU29();
 				if ((h & 1) == 0) return _objectRefs[h >> 1];
-				object d = Epoch.AddMilliseconds(ReadDouble());
+				object d = DateTime.UnixEpoch.AddMilliseconds(ReadDouble());
 				_objectRefs.Add(d);
 				return d;
 			}

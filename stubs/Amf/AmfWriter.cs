@@ -113,7 +113,7 @@ namespace Amf
 			if (value is string || value is char) { WriteByte(0x06); WriteString3(value.ToString()); return; }
 			if (value is DateTime) {
 				WriteByte(0x08); WriteU29(1);
-				WriteDouble((((DateTime)value).ToUniversalTime() - new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds);
+				WriteDouble((((DateTime)value).ToUniversalTime() - DateTime.UnixEpoch).TotalMilliseconds);
 				return;
 			}
 			if (value is byte[]) {
