@@ -56,12 +56,11 @@ public abstract class UITweener : MonoBehaviour
 
 	void Sample(float f)
 	{
-		const float PI = (float)Math.PI;
 		switch (method)
 		{
-			case Method.EaseIn: f = 1f - (float)Math.Sin(0.5f * PI * (1f - f)); break;
-			case Method.EaseOut: f = (float)Math.Sin(0.5f * PI * f); break;
-			case Method.EaseInOut: f = f - (float)Math.Sin(2f * PI * f) / (2f * PI); break;
+			case Method.EaseIn: f = 1f - (float)Math.Sin(0.5f * Mathf.PI * (1f - f)); break;
+			case Method.EaseOut: f = (float)Math.Sin(0.5f * Mathf.PI * f); break;
+			case Method.EaseInOut: f = f - (float)Math.Sin(2f * Mathf.PI * f) / (2f * Mathf.PI); break;
 		}
 		OnUpdate(f);
 	}
