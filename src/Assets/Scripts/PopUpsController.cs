@@ -176,7 +176,7 @@ public class PopUpsController : PopUpsControllerBase
         {
             if (!createdDialogs.ContainsKey(panel_id))
 			{
-				createdPanel = NGUITools.AddChild(base.gameObject, rate_us_go);
+				createdPanel = NGUITools.AddChild(gameObject, rate_us_go);
 				createdDialogs.Add(panel_id, createdPanel);
 			}
 			else
@@ -190,7 +190,7 @@ public class PopUpsController : PopUpsControllerBase
         {
             if (!createdDialogs.ContainsKey(panel_id))
             {
-                createdPanel = NGUITools.AddChild(base.gameObject, selectLanguagePanel);
+                createdPanel = NGUITools.AddChild(gameObject, selectLanguagePanel);
                 createdDialogs.Add(panel_id, createdPanel);
             }
             else
@@ -204,7 +204,7 @@ public class PopUpsController : PopUpsControllerBase
         {
             if (!createdDialogs.ContainsKey(panel_id))
             {
-                createdPanel = NGUITools.AddChild(base.gameObject, crossPromoPanel);
+                createdPanel = NGUITools.AddChild(gameObject, crossPromoPanel);
                 createdDialogs.Add(panel_id, createdPanel);
             }
             else

@@ -7,10 +7,10 @@ public class PreLevelTutorialPanelManager : MonoBehaviour
 {
     private void Start()
     {
-        base.transform.localPosition = new Vector3(0f, 0f, -48f);
+        transform.localPosition = new Vector3(0f, 0f, -48f);
         if (this.preLevelPanel.tablet_mode)
         {
-            base.transform.localPosition += new Vector3(130f, 0f, 0f)*AppConfig.Instance.dialogsMulty;
+            transform.localPosition += new Vector3(130f, 0f, 0f)*AppConfig.Instance.dialogsMulty;
         }
     }
 
@@ -24,7 +24,7 @@ public class PreLevelTutorialPanelManager : MonoBehaviour
             }
             case "close":
             {
-                NGUITools.SetActive(base.gameObject, false);
+                NGUITools.SetActive(gameObject, false);
                 break;
             }
             case "Tutorial5Step1Help":
@@ -250,7 +250,7 @@ public class PreLevelTutorialPanelManager : MonoBehaviour
     private void Tutorial5Step2Action()
     {
         this.preLevelPanel.Play(null);
-        NGUITools.SetActive(base.gameObject, false);
+        NGUITools.SetActive(gameObject, false);
     }
 
     public IEnumerator StartTutorial9()
@@ -343,7 +343,7 @@ public class PreLevelTutorialPanelManager : MonoBehaviour
     private void Tutorial10Step2Action()
     {
         this.preLevelPanel.Play(null);
-        NGUITools.SetActive(base.gameObject, false);
+        NGUITools.SetActive(gameObject, false);
     }
 
     public IEnumerator StartTutorial13()
@@ -436,7 +436,7 @@ public class PreLevelTutorialPanelManager : MonoBehaviour
     private void Tutorial20Step2Action()
     {
         this.preLevelPanel.Play(null);
-        NGUITools.SetActive(base.gameObject, false);
+        NGUITools.SetActive(gameObject, false);
     }
 
     public IEnumerator StartTutorial16()
@@ -529,7 +529,7 @@ public class PreLevelTutorialPanelManager : MonoBehaviour
     private void Tutorial54Step2Action()
     {
         this.preLevelPanel.Play(null);
-        NGUITools.SetActive(base.gameObject, false);
+        NGUITools.SetActive(gameObject, false);
     }
 
     public IEnumerator StartTutorial19()
@@ -622,7 +622,7 @@ public class PreLevelTutorialPanelManager : MonoBehaviour
     private void Tutorial19Step2Action()
     {
         this.preLevelPanel.Play(null);
-        NGUITools.SetActive(base.gameObject, false);
+        NGUITools.SetActive(gameObject, false);
     }
 
     public IEnumerator StartTutorial42()
@@ -715,7 +715,7 @@ public class PreLevelTutorialPanelManager : MonoBehaviour
     private void Tutorial42Step2Action()
     {
         this.preLevelPanel.Play(null);
-        NGUITools.SetActive(base.gameObject, false);
+        NGUITools.SetActive(gameObject, false);
     }
 
     [HideInInspector]
